@@ -1,0 +1,5 @@
+namespace SeldeVia.StrategyMonitor.Desktop.Models;
+
+public record OpenPositionOrder : SimulatedOrder
+{
+}
