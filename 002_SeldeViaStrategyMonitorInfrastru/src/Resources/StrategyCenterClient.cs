@@ -7,9 +7,9 @@ using SeldeVia.StrategyMonitor.Modules.Abstractions.Resources.Contracts;
 using SeldeVia.StrategyMonitor.Modules.Abstractions.Settings;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using RichillCapital.SharedKernel;
-using RichillCapital.SharedKernel.Monads;
-using Error = RichillCapital.SharedKernel.Error;
+using SeldeVia.SharedKernel;
+using SeldeVia.SharedKernel.Monads;
+using Error = SeldeVia.SharedKernel.Error;
 
 namespace SeldeVia.StrategyMonitor.Infrastructure.Resources;
 

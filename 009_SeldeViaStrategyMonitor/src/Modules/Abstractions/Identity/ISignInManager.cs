@@ -1,5 +1,5 @@
 using SeldeVia.StrategyMonitor.Domain.Identity;
-using RichillCapital.SharedKernel.Monads;
+using SeldeVia.SharedKernel.Monads;
 
 namespace SeldeVia.StrategyMonitor.Modules.Abstractions.Identity;
 

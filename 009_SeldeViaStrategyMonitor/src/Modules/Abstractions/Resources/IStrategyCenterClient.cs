@@ -1,4 +1,4 @@
-using RichillCapital.SharedKernel.Monads;
+using SeldeVia.SharedKernel.Monads;
 using SeldeVia.StrategyMonitor.Modules.Abstractions.Resources.Contracts;
 
 namespace SeldeVia.StrategyMonitor.Modules.Abstractions.Resources;

@@ -1,15 +1,16 @@
-using RichillCapital.SharedKernel.Monads;
+using SeldeVia.SharedKernel.Monads;
 
 namespace SeldeVia.StrategyMonitor.Modules.Abstractions.Settings;
 
 /// <summary>
-/// Members take values 0, 1 and 2 in declaration order, so reordering changes any numeric form.
+/// Members take values 0 to 3 in declaration order, so reordering changes any numeric form.
 /// </summary>
 public enum SettingsTheme
 {
     Light,
     Dark,
     HighContrast,
+    System,
 }
 
 public interface IUserSettingsStorageManager
