@@ -18,8 +18,12 @@ public static class UpdateExtensions
         var distributionUrl = configuration["DistributionUrl"];
         // A missing value throws only when IUpdateService is first resolved, not during
         // registration.
-        services.AddScoped<IUpdateService>(provider => new VelopackUpdateService(
+        // One instance serves both update contracts, so a release found by a check is the one the
+        // later download and apply use.
+        services.AddSingleton(provider => new VelopackUpdateService(
             distributionUrl ?? throw new InvalidOperationException("DistributionUrl is required")));
+        services.AddSingleton<IUpdateService>(provider => provider.GetRequiredService<VelopackUpdateService>());
+        services.AddSingleton<Modules.Abstractions.Updates.IUpdateService>(provider => provider.GetRequiredService<VelopackUpdateService>());
         return services;
     }
 }
