@@ -1,6 +1,7 @@
 using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using SeldeVia.StrategyMonitor.Infrastructure.Identity;
 using SeldeVia.StrategyMonitor.Modules.Abstractions.Resources;
+using SeldeVia.StrategyMonitor.Modules.Abstractions.Settings;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -22,6 +23,7 @@ public static class ServiceCollectionExtensions
         // later request.
         services.AddSingleton<ICurrentUser, CurrentUser>();
         services.AddSingleton<IAccessTokenProvider, SessionAccessTokenProvider>();
+        services.AddSingleton<ICurrentServerUrl, CurrentServerUrl>();
         services.AddTransient<AuhorizationHandler>();
 
         // The handler runs inside this typed client's pipeline; the 30-second timeout surfaces as

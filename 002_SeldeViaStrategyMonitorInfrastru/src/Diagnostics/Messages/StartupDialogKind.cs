@@ -8,7 +8,7 @@ public enum StartupDialogKind
     /// <summary>
     /// First run on this machine.
     /// </summary>
-    FirstRun,
+    InstallSuccess,
 
     /// <summary>
     /// First run after the application was updated.
