@@ -31,7 +31,7 @@ internal sealed class LineNotification : INotifications
         var userSettings = _userSettings.Read().ThrowIfNull().ValueOrDefault;
         // When alerts are off this counts as success, so callers don't treat a muted monitor as a
         // failure.
-        if (!userSettings.EnableNotification)
+        if (!userSettings.EnableLineNotify)
         {
             _logger.LogDebug("Notification is disabled.");
             return Result.Success;
@@ -72,4 +72,13 @@ internal sealed class LineNotification : INotifications
             return Result.Failure(Error.Unexpected($"Unexpected error when sending line notification: {ex}"));
         }
     }
+
+    /// <summary>
+    /// This class is the LINE channel alone, so a typed send reaches it only for ILineNotificationService.
+    /// </summary>
+    public Task<Result> SendAsync<TService>(string content, CancellationToken cancellationToken = default)
+        where TService : INotificationService =>
+        typeof(TService) == typeof(Line.ILineNotificationService)
+            ? SendAsync(content, cancellationToken)
+            : Task.FromResult(Result.Failure(Error.Unexpected($"Service {typeof(TService).Name} is not found.")));
 }

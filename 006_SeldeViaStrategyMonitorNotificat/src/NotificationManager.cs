@@ -9,7 +9,7 @@ namespace SeldeVia.StrategyMonitor.Notifications;
 internal sealed class NotificationManager(
     ILogger<NotificationManager> _logger,
     IEnumerable<INotificationService> _services
-) : INotifications
+) : INotifications, global::INotifications, Modules.INotifications
 {
     /// <summary>
     /// Failures from one service are logged and do not stop the others, so this always reports

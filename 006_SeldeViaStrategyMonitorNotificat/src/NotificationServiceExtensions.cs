@@ -18,7 +18,11 @@ public static class NotificationServiceExtensions
         services.AddTeamsNotification();
         // Singleton manager captures the enumerated services once, along with the HttpClient each
         // of them got at that moment.
-        services.AddSingleton<INotifications, NotificationManager>();
+        services.AddSingleton<NotificationManager>();
+        // Every INotifications type that a caller asks for resolves to the one manager.
+        services.AddSingleton<INotifications>(provider => provider.GetRequiredService<NotificationManager>());
+        services.AddSingleton<global::INotifications>(provider => provider.GetRequiredService<NotificationManager>());
+        services.AddSingleton<Modules.INotifications>(provider => provider.GetRequiredService<NotificationManager>());
 
         return services;
     }
