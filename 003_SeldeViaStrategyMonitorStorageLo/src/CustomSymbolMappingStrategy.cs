@@ -8,7 +8,7 @@ namespace SeldeVia.StrategyMonitor.Storage.Local;
 /// User-editable mapping from raw symbol prefixes to display symbols, loaded from
 /// symbol-mapping.json and reloaded whenever that file is written.
 /// </summary>
-public class CustomSymbolMappingStrategy : ISymbolMappingStrategy, IDisposable
+public partial class CustomSymbolMappingStrategy : ISymbolMappingStrategy, IDisposable
 {
     private readonly string settingsPath;
     private readonly IFileSystem fsWrapper;
@@ -23,7 +23,7 @@ public class CustomSymbolMappingStrategy : ISymbolMappingStrategy, IDisposable
     /// 預設要監聽的目錄。%USERPROFILE% 可透過
     /// Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) 動態求得。
     /// </summary>
-    private static readonly string DefaultDir = Environment.ExpandEnvironmentVariables(@"%USERPROFILE%\.melderia");
+    private static readonly string DefaultDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".melderia");
 
     public CustomSymbolMappingStrategy()
         : this(new FileSystem(), DefaultDir)
@@ -46,6 +46,9 @@ public class CustomSymbolMappingStrategy : ISymbolMappingStrategy, IDisposable
         // Loaded before the watcher is created, so the mapping is ready before any change
         // notification can arrive.
         LoadSettings();
+
+        // FileSystemWatcher rejects a missing directory, so it is created first.
+        fileSystem.Directory.CreateDirectory(dir);
 
         // 監聽 symbol-mapping.json 的修改
         watcher = new FileSystemWatcher(dir, "symbol-mapping.json")

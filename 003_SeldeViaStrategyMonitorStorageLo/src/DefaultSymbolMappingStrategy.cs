@@ -5,7 +5,7 @@ namespace SeldeVia.StrategyMonitor.Storage.Local;
 /// '@BSD Jul25 00 @' 為本月合約
 /// '@BSD Sep25 00 @' 為指數型商品，例: '@SSF Sep25 00 @' 是 DRAM 期貨
 /// </summary>
-public class DefaultSymbolMappingStrategy : ISymbolMappingStrategy
+public partial class DefaultSymbolMappingStrategy : ISymbolMappingStrategy
 {
     public bool CanHandle(string symbol) => symbol is ['@', _, _, _, ' ', .., '@'];
 

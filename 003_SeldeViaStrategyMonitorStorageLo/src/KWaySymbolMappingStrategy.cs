@@ -1,6 +1,6 @@
 namespace SeldeVia.StrategyMonitor.Storage.Local;
 
-public class KWaySymbolMappingStrategy : ISymbolMappingStrategy
+public partial class KWaySymbolMappingStrategy : ISymbolMappingStrategy
 {
     public bool CanHandle(string symbol) => symbol.Contains("@@");
     public string Map(string symbol, bool mapToSymbolRoot)

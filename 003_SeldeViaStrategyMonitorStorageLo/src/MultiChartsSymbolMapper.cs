@@ -8,30 +8,42 @@ public static class MultiChartsSymbolMapper
 {
     private static readonly CustomSymbolMappingStrategy CustomMappingStrategy;
 
+    private static readonly CustomSymbolMappingStrategy.KeyValueFile CustomMappingFileStrategy;
+
     private static readonly List<ISymbolMappingStrategy> MappingStrategies;
 
     static MultiChartsSymbolMapper()
     {
         CustomMappingStrategy = new CustomSymbolMappingStrategy();
-        // Order matters: the custom mapping comes first and its CanHandle is always true, so it
-        // takes every symbol.
+        CustomMappingFileStrategy = new CustomSymbolMappingStrategy.KeyValueFile();
+        // Order matters: the user's "key=value" mappings come first and take only the symbols they
+        // list; the JSON prefix mapping accepts every symbol, so it stands after the formats.
         MappingStrategies =
         [
-            CustomMappingStrategy,
+            CustomMappingFileStrategy,
 
             new Touchance4SpotSymbolMappingStrategy(),
 
             new TouchanceFutureSymbolMappingStrategy(),
 
+            new TouchanceFutureSymbolMappingStrategy.HotContract(),
+
             new KWaySymbolMappingStrategy(),
 
-            new DefaultSymbolMappingStrategy()
+            new KWaySymbolMappingStrategy.NearMonth(),
+
+            new DefaultSymbolMappingStrategy(),
+
+            CustomMappingStrategy,
+
+            new DefaultSymbolMappingStrategy.PassThrough()
         ];
 
-        // The custom strategy holds a FileSystemWatcher, which is released when the process exits.
+        // The custom strategies hold FileSystemWatchers, which are released when the process exits.
         AppDomain.CurrentDomain.ProcessExit += (_, _) =>
         {
             CustomMappingStrategy.Dispose();
+            CustomMappingFileStrategy.Dispose();
         };
     }
 

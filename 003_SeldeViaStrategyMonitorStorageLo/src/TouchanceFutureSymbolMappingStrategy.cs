@@ -8,7 +8,7 @@ namespace SeldeVia.StrategyMonitor.Storage.Local;
 /// '@BSD Sep25 00 @'
 /// </para>
 /// </summary>
-public class TouchanceFutureSymbolMappingStrategy : ISymbolMappingStrategy
+public partial class TouchanceFutureSymbolMappingStrategy : ISymbolMappingStrategy
 {
     public bool CanHandle(string symbol) => symbol is ['@', _, _, _, ' ', .., '@'];
 

@@ -2,9 +2,14 @@ using SeldeVia.SharedKernel;
 using SeldeVia.SharedKernel.Monads;
 using SeldeVia.StrategyMonitor.Domain;
 using System.Text.Json;
+using ModuleSettings = SeldeVia.StrategyMonitor.Modules.Abstractions.Settings;
 namespace SeldeVia.StrategyMonitor.Storage.Local;
 
-internal sealed class UserSettingsStorageManager : IUserSettingsStorageManager
+/// <summary>
+/// The one store of user-settings.json; it serves the Domain interface and the module interface,
+/// whose account name and server URL are the file's Username and StrategyCenterUrl.
+/// </summary>
+internal sealed class UserSettingsStorageManager : IUserSettingsStorageManager, ModuleSettings.IUserSettingsStorageManager
 {
     private static readonly string DirectoryPath = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
@@ -58,5 +63,37 @@ internal sealed class UserSettingsStorageManager : IUserSettingsStorageManager
         {
             return Result.Failure(Error.Unexpected(ex.Message));
         }
+    }
+
+    /// <summary>
+    /// Read from the file on each access; a missing or broken file gives the module defaults.
+    /// </summary>
+    public ModuleSettings.UserSettings Current
+    {
+        get
+        {
+            var settings = Read().ValueOrDefault ?? new UserSettings();
+            return ModuleSettings.UserSettings.Default with
+            {
+                UserName = settings.Username,
+                StrategyCenterUrl = settings.StrategyCenterUrl
+            };
+        }
+    }
+
+    public Task<Result<ModuleSettings.UserSettings>> LoadAsync(CancellationToken cancellationToken = default)
+        => Task.FromResult(Result<ModuleSettings.UserSettings>.With(Current));
+
+    /// <summary>
+    /// Writes the account name and server URL into the file and keeps every other setting in it.
+    /// </summary>
+    public Task<Result> SaveAsync(ModuleSettings.UserSettings settings, CancellationToken cancellationToken = default)
+    {
+        var stored = Read().ValueOrDefault ?? new UserSettings();
+        return Task.FromResult(Write(stored with
+        {
+            Username = settings.UserName ?? string.Empty,
+            StrategyCenterUrl = settings.StrategyCenterUrl ?? string.Empty
+        }));
     }
 }

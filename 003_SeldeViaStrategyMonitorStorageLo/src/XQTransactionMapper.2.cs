@@ -33,20 +33,34 @@ public sealed class XQTransactionRawData : IRawData
     {
         get; set;
     } = string.Empty;
+
+    public string Sl
+    {
+        get; set;
+    } = string.Empty;
+
+    public string Tp
+    {
+        get; set;
+    } = string.Empty;
 }
 
-/// <summary>
-/// The column order differs from the property order: StrategyId comes last, in the sixth column.
-/// </summary>
-public class XQTransactionMapper : RawDataMapper<XQTransactionRawData>
+public partial class XQTransactionMapper
 {
-    public XQTransactionMapper()
+    /// <summary>
+    /// The six-column format of an XQ execution line. The column order differs from the property
+    /// order: StrategyId comes last, in the sixth column.
+    /// </summary>
+    public sealed class SixColumns : RawDataMapper<XQTransactionRawData>
     {
-        Map(data => data.DateTime, 0);       // 第一欄 → RawData.DateTime
-        Map(data => data.Symbol, 1);       // 第二欄 → RawData.Symbol
-        Map(data => data.TradeType, 2);       // 第三欄 → RawData.TradeType
-        Map(data => data.Quantity, 3);       // 第四欄 → RawData.Quantity
-        Map(data => data.Price, 4);       // 第五欄 → RawData.Price
-        Map(data => data.StrategyId, 5);       // 第六欄 → RawData.StrategyId
+        public SixColumns()
+        {
+            Map(data => data.DateTime, 0);       // 第一欄 → RawData.DateTime
+            Map(data => data.Symbol, 1);       // 第二欄 → RawData.Symbol
+            Map(data => data.TradeType, 2);       // 第三欄 → RawData.TradeType
+            Map(data => data.Quantity, 3);       // 第四欄 → RawData.Quantity
+            Map(data => data.Price, 4);       // 第五欄 → RawData.Price
+            Map(data => data.StrategyId, 5);       // 第六欄 → RawData.StrategyId
+        }
     }
 }

@@ -4,7 +4,7 @@ namespace SeldeVia.StrategyMonitor.Storage.Local;
 /// Column order of an XQ execution line: time, symbol, strategy id, trade type, quantity, price,
 /// then the two fields at indexes 6 and 7.
 /// </summary>
-public class XQTransactionMapper : RawDataMapper<XQTransactionRawData>
+public partial class XQTransactionMapper : RawDataMapper<XQTransactionRawData>
 {
     public XQTransactionMapper()
     {

@@ -29,8 +29,10 @@ public static class StorageExtensions
         this IServiceCollection services)
     {
         // Singleton, so every consumer reads and writes user settings through one shared manager
-        // instance.
-        services.AddSingleton<IUserSettingsStorageManager, UserSettingsStorageManager>();
+        // instance, whether it asks for the Domain or the module interface.
+        services.AddSingleton<UserSettingsStorageManager>();
+        services.AddSingleton<IUserSettingsStorageManager>(sp => sp.GetRequiredService<UserSettingsStorageManager>());
+        services.AddSingleton<Modules.Abstractions.Settings.IUserSettingsStorageManager>(sp => sp.GetRequiredService<UserSettingsStorageManager>());
         return services;
     }
 

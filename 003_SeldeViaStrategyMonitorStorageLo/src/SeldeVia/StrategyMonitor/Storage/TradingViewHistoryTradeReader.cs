@@ -36,10 +36,10 @@ internal sealed class TradingViewHistoryTradeReader : ITradingViewHistoryTradeRe
             string[] fields = parser.ReadFields();
 
             // One malformed row rejects the whole file; nothing is returned partially.
-            if (fields is null || fields.Length != TradingViewHistoryTrade.HistoryHeaders.Length)
+            if (fields is null || fields.Length != TradingViewHistoryTrade.FieldCount)
             {
                 return Result<IEnumerable<TradingViewHistoryTrade>>.Failure(
-                    Error.Invalid($"TradingView交易明細格式錯誤. 應為{TradingViewHistoryTrade.HistoryHeaders.Length}欄位, 實際為{fields?.Length ?? 0}欄位."));
+                    Error.Invalid($"TradingView交易明細格式錯誤. 應為{TradingViewHistoryTrade.FieldCount}欄位, 實際為{fields?.Length ?? 0}欄位."));
             }
 
             records.Add(TradingViewHistoryTrade.FromFields(fields));
