@@ -6,7 +6,7 @@ namespace SeldeVia.StrategyMonitor.Resources;
 /// <summary>
 /// SignalR Hub 介面
 /// </summary>
-public interface ISignalRService
+public partial interface ISignalRService
 {
     /// <summary>
     /// 是否已連線
@@ -37,4 +37,9 @@ public interface ISignalRService
     /// 更新監控統計資訊
     /// </summary>
     Task<Result> UpdateMonitorStatsAsync(UpdateMonitorStatsRequest request, CancellationToken cancellationToken = default);
+
+    /// <summary>
+    /// 健康檢查 (回報最近一次部位檔案寫入時間)
+    /// </summary>
+    Task<Result> HealthCheckAsync(DateTimeOffset lastWriteTime, CancellationToken cancellationToken = default);
 }

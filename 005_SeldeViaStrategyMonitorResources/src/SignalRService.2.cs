@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using SeldeVia.SharedKernel;
 using SeldeVia.SharedKernel.Monads;
 using SeldeVia.StrategyMonitor.Domain;
+using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.Logging;
 using System;
@@ -21,7 +22,7 @@ namespace SeldeVia.StrategyMonitor.Resources;
 /// <summary>
 /// SignalR Service
 /// </summary>
-internal sealed class SignalRService(
+internal sealed partial class SignalRService(
     ILogger<SignalRService> _logger,
     IUserSettingsStorageManager _userSettings,
     ICurrentUser _currentUser,
@@ -107,7 +108,7 @@ internal sealed class SignalRService(
 
         _logger.LogInformation("Building connection to SignalR server, Url: {Url}, AccessTokenPresent: {AccessTokenPresent}",
             url,
-            !string.IsNullOrWhiteSpace(_currentUser.AccessToken));
+            !string.IsNullOrWhiteSpace(_currentUser.Current?.AccessToken));
 
         // Always true here, because the block above has already disposed and cleared any earlier
         // connection.
@@ -120,7 +121,7 @@ internal sealed class SignalRService(
                         // Read on every negotiate and reconnect rather than captured once, so a
                         // refreshed token is picked up without rebuilding the connection.
                         options.AccessTokenProvider =
-                            () => Task.FromResult(_currentUser.AccessToken);
+                            () => Task.FromResult(_currentUser.Current?.AccessToken);
                     })
                 .WithAutomaticReconnect(new RetryPolicy())
                 .Build();
@@ -294,6 +295,26 @@ internal sealed class SignalRService(
             return Result.Failure(Error.Unexpected(ex.Message));
         }
 
+    }
+
+    public async Task<Result> HealthCheckAsync(DateTimeOffset lastWriteTime, CancellationToken cancellationToken = default)
+    {
+        if (_connection == null || _connection.State != HubConnectionState.Connected)
+        {
+            return Result.Failure(Error.Invalid("SignalR connection is not active"));
+        }
+
+        try
+        {
+            // Reports the write time of the most recently updated position file to the server.
+            await _connection.InvokeAsync(MethodNames.HealthCheck, lastWriteTime, cancellationToken);
+            return Result.Success;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogError(ex, "Failed to send health check");
+            return Result.Failure(Error.Unexpected(ex.Message));
+        }
     }
 
     public async Task<Result> ChangePositionAsync(Contracts.ChangePositionRequest request, CancellationToken cancellationToken = default)

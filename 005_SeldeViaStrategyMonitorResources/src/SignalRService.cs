@@ -3,9 +3,17 @@ using Microsoft.AspNetCore.SignalR.Client;
 
 namespace SeldeVia.StrategyMonitor.Resources;
 
-public interface ISignalRService
+public partial interface ISignalRService
 {
     HubConnection HubConnection { get; }
+}
+
+internal sealed partial class SignalRService
+{
+    /// <summary>
+    /// The current hub connection; none exists before EstablishConnectionAsync or after it closed.
+    /// </summary>
+    public HubConnection HubConnection => _connection ?? throw new InvalidOperationException("SignalR connection is not established");
 }
 
 internal sealed class RetryPolicy : IRetryPolicy

@@ -6,7 +6,11 @@ namespace SeldeVia.StrategyMonitor.Resources.Contracts;
 
 #region C# -> Server
 // C# to Server contracts
-public record UpdateMonitorStatsRequest
+/// <summary>
+/// Machine statistics of the monitor; the UpdateMonitorStats hub call sends
+/// <see cref="UpdateMonitorStatsRequest"/> (stats and strategy details) instead.
+/// </summary>
+public record UpdateMonitorSystemStatsRequest
 {    
     public DateTimeOffset Datetime { get; set; } 
     public OperationSystem OperationSystem { get; set; }
