@@ -1,7 +1,7 @@
 namespace SeldeVia.StrategyMonitor.Infrastructure.Updates;
 
 /// <summary>
-/// 更新設定,由組態的 Updates 區段繫結。
+/// 更新設定:IsForced 由組態的 Updates 區段繫結,DistributionUrl 取自頂層的 DistributionUrl。
 /// </summary>
 public sealed class UpdateOptions
 {

@@ -14,7 +14,9 @@ public static class ServiceCollectionExtensions
     {
         services
             .AddOptions<UpdateOptions>()
-            .Bind(configuration.GetSection(UpdateOptions.SectionName));
+            .Bind(configuration.GetSection(UpdateOptions.SectionName))
+            // 與更新服務讀同一個頂層組態鍵。
+            .Configure(options => options.DistributionUrl = configuration["DistributionUrl"]);
 
         // 已有佇列實例(例如啟動前已由安裝掛鉤填入)時保留它。
         services.TryAddSingleton<StartupDialogQueue>();
