@@ -1,6 +1,7 @@
 // Stand-in for the WPF-UI library (Wpf.Ui), written from the Strategy Monitor's callers; not the library's own code.
 using System.Collections;
 using System.Windows;
+using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using System.Windows.Navigation;
 using Wpf.Ui.Abstractions;
@@ -90,6 +91,12 @@ public class NavigationView : System.Windows.Controls.Control
         if (page is null || _frame is null)
         {
             return false;
+        }
+
+        if (page is FrameworkElement element && element.ReadLocalValue(TextElement.ForegroundProperty) == DependencyProperty.UnsetValue)
+        {
+            // A frame's content inherits no text colour from the window, so it takes the theme's.
+            element.SetResourceReference(TextElement.ForegroundProperty, ThemesDictionary.ForegroundBrushKey);
         }
 
         _frame.Navigate(page);
