@@ -28,6 +28,7 @@ public sealed partial class MainWindowViewModel : ViewModel
     /// <param name="messenger">訊息匯流排(CommunityToolkit.Mvvm)。</param>
     /// <exception cref="ArgumentNullException"><paramref name="logger"/> 或 <paramref name="messenger"/> 為 <c>null</c>。</exception>
     public MainWindowViewModel(ILogger<MainWindowViewModel> logger, IMessenger messenger)
+        : base(logger)
     {
         ArgumentNullException.ThrowIfNull(logger);
         ArgumentNullException.ThrowIfNull(messenger);

@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using SeldeVia.StrategyMonitor.Desktop.Services;
 using SeldeVia.StrategyMonitor.Desktop.Startup;
 using SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
+using SeldeVia.StrategyMonitor.Desktop.ViewModels.Identity;
 using SeldeVia.StrategyMonitor.Desktop.ViewModels.Pages;
 using SeldeVia.StrategyMonitor.Desktop.Views.Dialogs;
 using SeldeVia.StrategyMonitor.Desktop.Views.Pages;
@@ -45,6 +46,7 @@ internal static class ServiceCollectionExtensions
             .AddPage<SignInPage, SignInViewModel>()
             .AddSingleton<ISignInManager, SignInManager>()
             .AddSingleton<GlobalExceptionHandler>()
+            .AddSingleton<IDialogService, DialogService>()
             .AddSingleton<IColumnSettingsService, ColumnSettingsService>()
             .AddTransient<ColumnSettingsDialog>()
             .AddTransient<ColumnSettingsDialogViewModel>()

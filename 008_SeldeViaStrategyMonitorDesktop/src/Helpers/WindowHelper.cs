@@ -29,12 +29,12 @@ public static class WindowHelper
     {
         public static void SuccessfulOperation(string message)
         {
-            MessageBox.Show(message, "操作成功", MessageBoxButton.OK, MessageBoxImage.Information);
+            System.Windows.MessageBox.Show(message, "操作成功", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         public static void FailureOperation(string message)
         {
-            MessageBox.Show(message, "操作失敗", MessageBoxButton.OK, MessageBoxImage.Error);
+            System.Windows.MessageBox.Show(message, "操作失敗", MessageBoxButton.OK, MessageBoxImage.Error);
         }
     }
 }

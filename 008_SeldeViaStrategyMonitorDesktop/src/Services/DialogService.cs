@@ -1,4 +1,3 @@
-using SeldeVia.StrategyMonitor.AnalysisEngine.Implementations;
 using SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Win32;

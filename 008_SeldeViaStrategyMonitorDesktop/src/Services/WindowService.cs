@@ -1,4 +1,3 @@
-using SeldeVia.StrategyMonitor.AnalysisEngine.Implementations;
 using Microsoft.Extensions.DependencyInjection;
 using System.Windows;
 

@@ -60,8 +60,8 @@ public sealed class StartupDialogCoordinator : IStartupDialogCoordinator, IDispo
 
         // Handlers run on the sending thread, which is why both handlers route through the
         // dispatcher; Dispose removes these registrations.
-        _ = this._messenger.Register<StartupDialogCoordinator, ShowStartupDialogMessage>(this, OnShowStartupDialog);
-        _ = this._messenger.Register<StartupDialogCoordinator, UpdateAvailableMessage>(this, OnUpdateAvailable);
+        this._messenger.Register<StartupDialogCoordinator, ShowStartupDialogMessage>(this, OnShowStartupDialog);
+        this._messenger.Register<StartupDialogCoordinator, UpdateAvailableMessage>(this, OnUpdateAvailable);
     }
 
     /// <inheritdoc/>

@@ -12,6 +12,8 @@ using Microsoft.Extensions.Configuration;
 using SeldeVia.StrategyMonitor.Desktop.Views;
 using SeldeVia.StrategyMonitor.Resources;
 using CommunityToolkit.Mvvm.Messaging;
+using SeldeVia.StrategyMonitor.Infrastructure.Diagnostics.Messages;
+using SeldeVia.StrategyMonitor.Modules.Abstractions.Identity;
 
 namespace SeldeVia.StrategyMonitor.Desktop.ViewModels;
 
@@ -93,7 +95,7 @@ public sealed partial class LoginViewModel : ObservableRecipient
     [RelayCommand(CanExecute = nameof(CanLogin))]
     internal async Task LoginAsync()
     {
-        var signInResult = await _signInManager.SignInAsync(Username, Password, ServerUrl);
+        var signInResult = await _signInManager.SignInAsync(new SignInRequest(Username, Password, ServerUrl));
         if (signInResult.IsFailure)
         {
             // On failure the settings are not saved and the login window stays open for another
@@ -115,11 +117,11 @@ public sealed partial class LoginViewModel : ObservableRecipient
         };
         
         _userSettingsStorage.Write(userSettings);
-        _messenger.Send(new UserLoggedInDomainEvent { Username = Username });
+        _messenger.Send(new UserLoggedInMessage(signInResult.Value));
         // The main window is shown before the login window is hidden, so the app is never left
         // with no visible window.
-        _windowService.ShowWindow<MainWindow>();
-        _windowService.HideWindow<LoginWindow>();
+        _windowService.Show<Views.MainWindow>();
+        _windowService.Hide<LoginWindow>();
     }
 
     internal bool CanLogin()

@@ -17,7 +17,9 @@ using SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
 using SeldeVia.StrategyMonitor.Desktop.Views;
 using SeldeVia.StrategyMonitor.Desktop.Views.Dialogs;
 using SeldeVia.StrategyMonitor.Domain;
+using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using SeldeVia.StrategyMonitor.Domain.Events;
+using SeldeVia.StrategyMonitor.Infrastructure.Diagnostics.Messages;
 using SeldeVia.StrategyMonitor.Resources;
 using SeldeVia.StrategyMonitor.Resources.Contracts;
 using SeldeVia.StrategyMonitor.Storage.Local.Events;
@@ -117,7 +119,7 @@ public sealed partial class MainViewModel : ObservableRecipient
             }
         };
 
-        _messenger.Register<UserLoggedInDomainEvent>(this, HandleUserLoggedInDomainEventAsync);
+        _messenger.Register<UserLoggedInMessage>(this, HandleUserLoggedInDomainEventAsync);
         _messenger.Register<StrategyCreatedDomainEvent>(this, async (_, e) =>
         {
             await UpdateStrategiesAsync();
@@ -162,7 +164,7 @@ public sealed partial class MainViewModel : ObservableRecipient
     /// </summary>
     private async Task UpdateStrategiesAsync(bool ignoreNewData = false)
     {
-        var result = await _resourceService.ListStrategiesByUserAsync(_currentUser.Username);
+        var result = await _resourceService.ListStrategiesByUserAsync(_currentUser.UserAccount);
         if (result.IsFailure)
         {
             MessageBox.ShowFailureResult(result);
@@ -239,7 +241,7 @@ public sealed partial class MainViewModel : ObservableRecipient
         // The list is emptied before the fetch, so if the server call fails the list stays empty
         // until the next reload.
         Strategies.Clear();
-        var result = await _resourceService.ListStrategiesByUserAsync(_currentUser.Username);
+        var result = await _resourceService.ListStrategiesByUserAsync(_currentUser.UserAccount);
         if (result.IsFailure)
         {
             MessageBox.ShowFailureResult(result);
@@ -784,10 +786,10 @@ public sealed partial class MainViewModel : ObservableRecipient
         logAction($"伺服器通知訊息: {message}");
     }
 
-    private async void HandleUserLoggedInDomainEventAsync(object recipient, UserLoggedInDomainEvent domainEvent)
+    private async void HandleUserLoggedInDomainEventAsync(object recipient, UserLoggedInMessage domainEvent)
     {
         var sb = new System.Text.StringBuilder()
-            .Append($"Strategy Monitor [使用者: {domainEvent.Username}]\t")
+            .Append($"Strategy Monitor [使用者: {domainEvent.Value.Account}]\t")
             .Append($"版本資訊 [{_configuration["CurrentVersion"]}]");
         Title = sb.ToString();
         
@@ -797,10 +799,10 @@ public sealed partial class MainViewModel : ObservableRecipient
 
         _resourceService
             .WithBaseAddress(settings.StrategyCenterUrl)
-            .WithBearerToken(_currentUser.AccessToken);
+            .WithBearerToken(_currentUser.Current?.AccessToken);
         
         Logs.Clear();
-        LogDebug($"登入成功. 帳號: {domainEvent.Username}");
+        LogDebug($"登入成功. 帳號: {domainEvent.Value.Account}");
         
         // A failed connection is reported but does not stop the strategy reload that follows.
         var result = await _signalRService.EstablishConnectionAsync();

@@ -71,20 +71,18 @@ public sealed partial class SettingsViewModel : ObservableRecipient
     [RelayCommand(CanExecute = nameof(CanSave))]
     private void Save()
     {
-        // Username and ResourceServerUrl are not edited here and are carried over from what is
+        // Username and StrategyCenterUrl are not edited here and are carried over from what is
         // already stored.
         var getSettingsResult = _userSettingsStorage.Read();
         var settings = new UserSettings
         {
             Username = getSettingsResult.Value.Username,
-            ResourceServerUrl = getSettingsResult.Value.ResourceServerUrl,
+            StrategyCenterUrl = getSettingsResult.Value.StrategyCenterUrl,
             LineNotifyToken = LineNotifyToken,
-            EnableNotification = EnableNotification,
-            EnableMultiChartsMonitor = EnableMultiChartsMonitor,
-            EnableXQMonitor = EnableXQMonitor,
-            EnableSignalWallMonitor = EnableSignalWallMonitor,
+            EnableLineNotify = EnableNotification,
+            EnableMultiCharts = EnableMultiChartsMonitor,
+            EnableXQ = EnableXQMonitor,
             MultiChartsPath = MultiChartsPath,
-            SignalWallPath = SignalWallPath,
             XqPath = XqPath,
         };
         var writeResult = _userSettingsStorage.Write(settings);
@@ -155,13 +153,11 @@ public sealed partial class SettingsViewModel : ObservableRecipient
     {
         MultiChartsPath = settings.MultiChartsPath;
         XqPath = settings.XqPath;
-        SignalWallPath = settings.SignalWallPath;
 
-        EnableMultiChartsMonitor = settings.EnableMultiChartsMonitor;
-        EnableXQMonitor = settings.EnableXQMonitor;
-        EnableSignalWallMonitor = settings.EnableSignalWallMonitor;
+        EnableMultiChartsMonitor = settings.EnableMultiCharts;
+        EnableXQMonitor = settings.EnableXQ;
 
         LineNotifyToken = settings.LineNotifyToken;
-        EnableNotification = settings.EnableNotification;
+        EnableNotification = settings.EnableLineNotify;
     }
 }

@@ -7,6 +7,7 @@ using SeldeVia.SharedKernel.Monads;
 using SeldeVia.StrategyMonitor.Desktop.Helpers;
 using SeldeVia.StrategyMonitor.Desktop.Models;
 using SeldeVia.StrategyMonitor.Domain;
+using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using SeldeVia.StrategyMonitor.Domain.Events;
 using SeldeVia.StrategyMonitor.Resources;
 using SeldeVia.StrategyMonitor.Resources.Contracts;
@@ -57,7 +58,7 @@ public sealed partial class StrategyEditorViewModel : ObservableRecipient
         // instance.
         _resourceService = resourceService
             .WithBaseAddress(userSettings.StrategyCenterUrl)
-            .WithBearerToken(currentUser.AccessToken);
+            .WithBearerToken(currentUser.Current?.AccessToken);
         
         // Lets the instruments collection be changed off the UI thread while bound, since loading
         // continues after an await.
@@ -76,8 +77,8 @@ public sealed partial class StrategyEditorViewModel : ObservableRecipient
     [RelayCommand(CanExecute = nameof(CanSubmit))]
     private async Task SubmitAsync()
     {
-        // Any mode other than CREATE is treated as an update of the strategy identified by Id.
-        if (this.EditorMode == EditorMode.CREATE)
+        // Any mode other than Create is treated as an update of the strategy identified by Id.
+        if (this.EditorMode == EditorMode.Create)
         {
             await CreateStrategyAsync();
             return;

@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using SeldeVia.StrategyMonitor.Desktop.Helpers;
 using SeldeVia.StrategyMonitor.Desktop.Models;
 using SeldeVia.StrategyMonitor.Domain;
+using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using SeldeVia.StrategyMonitor.Resources;
 
 namespace SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
@@ -35,7 +36,7 @@ public sealed partial class StrategyTransactionsViewModel : ObservableRecipient
         var userSettings = userSettingsStorageManager.Read();
         _resourceService = resourceService
             .WithBaseAddress(userSettings.Value.StrategyCenterUrl)
-            .WithBearerToken(currentUser.AccessToken);
+            .WithBearerToken(currentUser.Current?.AccessToken);
 
         // ReloadTransactionsAsync runs on a thread-pool thread through Task.Run, so the collection
         // is changed off the UI thread; this lock lets WPF bindings read it safely while it

@@ -8,6 +8,7 @@ using SeldeVia.StrategyMonitor.Modules;
 using SeldeVia.StrategyMonitor.Notifications.Line;
 using SeldeVia.StrategyMonitor.Notifications.MicrosoftTeams;
 using SeldeVia.StrategyMonitor.Notifications.Telegram;
+using Microsoft.Extensions.Logging;
 
 namespace SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
 
@@ -58,9 +59,10 @@ public sealed partial class SystemSettingsViewModel : ViewModel
     private string _teamsWebhookUrl;
 
     public SystemSettingsViewModel(
+        ILogger<SystemSettingsViewModel> logger,
         IDialogService dialogService,
         IUserSettingsStorageManager settings,
-        INotifications notifications)
+        INotifications notifications) : base(logger)
     {
         _dialogService = dialogService;
         _settings = settings;

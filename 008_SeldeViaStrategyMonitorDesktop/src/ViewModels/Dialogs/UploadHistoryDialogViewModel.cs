@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using SeldeVia.StrategyMonitor.Desktop.Helpers;
 using SeldeVia.StrategyMonitor.Desktop.Models;
 using SeldeVia.StrategyMonitor.Domain;
+using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using SeldeVia.StrategyMonitor.Resources;
 using SeldeVia.StrategyMonitor.Resources.Contracts;
 using SeldeVia.StrategyMonitor.Storage.Local;
@@ -35,7 +36,7 @@ public sealed partial class UploadHistoryDialogViewModel : ObservableRecipient
         var userSettings = userSettingsStorage.Read();
         _resourceService = resourceService
             .WithBaseAddress(userSettings.Value.StrategyCenterUrl)
-            .WithBearerToken(currentUser.AccessToken);
+            .WithBearerToken(currentUser.Current?.AccessToken);
 
         // Lets Files change off the UI thread without the bound views throwing.
         System.Windows.Data.BindingOperations.EnableCollectionSynchronization(Files, new object());

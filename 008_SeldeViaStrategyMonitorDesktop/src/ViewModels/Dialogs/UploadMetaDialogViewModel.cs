@@ -2,10 +2,10 @@ using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using SeldeVia.SharedKernel.Monads;
-using SeldeVia.StrategyMonitor.AnalysisEngine.Implementations;
 using SeldeVia.StrategyMonitor.Desktop.Helpers;
 using SeldeVia.StrategyMonitor.Desktop.Models;
 using SeldeVia.StrategyMonitor.Domain;
+using SeldeVia.StrategyMonitor.Domain.Abstractions.Identity;
 using SeldeVia.StrategyMonitor.Domain.Events;
 using Microsoft.Win32;
 using CommunityToolkit.Mvvm.Messaging;
@@ -39,7 +39,7 @@ public sealed partial class UploadMetaDialogViewModel : ObservableRecipient
         Maybe<UserSettings> userSettings = userSettingsStorage.Read();
         _resourceService = resourceService
             .WithBaseAddress(userSettings.Value.StrategyCenterUrl)
-            .WithBearerToken(currentUser.AccessToken);
+            .WithBearerToken(currentUser.Current?.AccessToken);
 
         // 註冊集合的同步
         BindingOperations.EnableCollectionSynchronization(Files, new object());

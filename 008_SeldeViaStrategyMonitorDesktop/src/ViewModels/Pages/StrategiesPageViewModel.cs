@@ -78,8 +78,8 @@ public sealed partial class StrategiesPageViewModel : ViewModel
         _serviceProvider = serviceProvider;
         _hostEnvironment = hostEnvironment;
 
-        this.RefreshCommand = new AsyncRelayCommand(this.LoadAsync, AsyncRelayCommandOptions.SuppressExceptionHandling);
-        this.ConfigureColumnsCommand = new AsyncRelayCommand(this.OpenColumnSettingsAsync, AsyncRelayCommandOptions.SuppressExceptionHandling);
+        this.RefreshCommand = new AsyncRelayCommand(this.LoadAsync, AsyncRelayCommandOptions.None);
+        this.ConfigureColumnsCommand = new AsyncRelayCommand(this.OpenColumnSettingsAsync, AsyncRelayCommandOptions.None);
         this.OpenLogsCommand = new RelayCommand(OpenLogs);
 
         // 物理 collection + Filter-only view;ShowDebugLevel 切換只 Refresh view 不重置 collection
