@@ -62,7 +62,9 @@ internal sealed class FileMonitoringService : IFileMonitoringService
 
         if (settings.EnableXQ)
         {
-            StartXQ(settings);
+            // Re-read, so that a default MultiCharts path written just above is kept when XQ
+            // writes back its own default.
+            StartXQ(_userSettings.Read().ValueOrDefault ?? settings);
         }
 
         return await Task.FromResult(Result.Success);
