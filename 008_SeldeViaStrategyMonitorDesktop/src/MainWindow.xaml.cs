@@ -1,6 +1,7 @@
 using System.Windows;
 using CommunityToolkit.Mvvm.Messaging;
 using SeldeVia.StrategyMonitor.Desktop.Startup;
+using SeldeVia.StrategyMonitor.Desktop.ViewModels;
 using SeldeVia.StrategyMonitor.Desktop.Views.Pages;
 using SeldeVia.StrategyMonitor.Infrastructure.Diagnostics.Messages;
 using SeldeVia.StrategyMonitor.Infrastructure.Hosting.Abstractions;
@@ -34,6 +35,7 @@ public sealed partial class MainWindow : FluentWindow, IShellWindow
     /// <param name="startupDialogCoordinator">啟動期對話方塊協調器。</param>
     /// <param name="messenger">訊息匯流排。</param>
     /// <param name="logger">日誌記錄器。</param>
+    /// <param name="mainViewModel">首頁監控主控台的視圖模型;隨殼層一起建立,登入訊息送出前即已訂閱。</param>
     public MainWindow(
         MainWindowViewModel viewModel,
         INavigationService navigationService,
@@ -41,7 +43,8 @@ public sealed partial class MainWindow : FluentWindow, IShellWindow
         IContentDialogService contentDialogService,
         IStartupDialogCoordinator startupDialogCoordinator,
         IMessenger messenger,
-        ILogger<MainWindow> logger)
+        ILogger<MainWindow> logger,
+        MainViewModel mainViewModel)
     {
         _navigationService = navigationService;
         _snackbarService = snackbarService;
