@@ -1,6 +1,5 @@
 using System.Windows;
 using SeldeVia.StrategyMonitor.Desktop;
-using SeldeVia.StrategyMonitor.Desktop.ViewModels;
 using Microsoft.Extensions.Logging;
 
 namespace SeldeVia.StrategyMonitor.Desktop;
@@ -25,8 +24,7 @@ public sealed partial class App
     /// </summary>
     /// <param name="globalExceptionHandler">全域例外處理器。</param>
     /// <param name="logger">日誌記錄器。</param>
-    /// <param name="mainViewModel">監控主控台的視圖模型;於 UI 執行緒先建立,登入前即已訂閱登入訊息。</param>
-    public App(GlobalExceptionHandler globalExceptionHandler, ILogger<App> logger, MainViewModel mainViewModel)
+    public App(GlobalExceptionHandler globalExceptionHandler, ILogger<App> logger)
     {
         _globalExceptionHandler = globalExceptionHandler;
         _logger = logger;
