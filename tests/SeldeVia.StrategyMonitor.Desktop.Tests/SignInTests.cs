@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using DomainSettings = SeldeVia.StrategyMonitor.Domain.IUserSettingsStorageManager;
+using SeldeVia.StrategyMonitor.Tests;
 
 namespace SeldeVia.StrategyMonitor.Desktop.Tests;
 

@@ -6,28 +6,14 @@ using SeldeVia.StrategyMonitor.Notifications.Line;
 using SeldeVia.StrategyMonitor.Notifications.MicrosoftTeams;
 using SeldeVia.StrategyMonitor.Notifications.Telegram;
 using SeldeVia.StrategyMonitor.Storage;
+using SeldeVia.StrategyMonitor.Tests;
 
 namespace SeldeVia.StrategyMonitor.Notifications.Tests;
 
 [CollectionDefinition(Name, DisableParallelization = true)]
-public sealed class UserSettingsCollection : ICollectionFixture<UserSettingsFile>
+public sealed class UserSettingsCollection : ICollectionFixture<TempHome>
 {
     public const string Name = "user-settings.json";
-}
-
-public sealed class UserSettingsFile : IDisposable
-{
-    private readonly string? _home = Environment.GetEnvironmentVariable("HOME");
-    private readonly string _temp = Directory.CreateTempSubdirectory("notify-tests-").FullName;
-
-    // The settings path is fixed on first use, so HOME points at the temp folder before any test runs.
-    public UserSettingsFile() => Environment.SetEnvironmentVariable("HOME", _temp);
-
-    public void Dispose()
-    {
-        Environment.SetEnvironmentVariable("HOME", _home);
-        Directory.Delete(_temp, recursive: true);
-    }
 }
 
 /// <summary>
@@ -69,7 +55,7 @@ public sealed class NotificationTests : IDisposable
 
     private Func<HttpRequestMessage, HttpResponseMessage> _answer = _ => new HttpResponseMessage(HttpStatusCode.OK);
 
-    public NotificationTests(UserSettingsFile _)
+    public NotificationTests(TempHome _)
     {
         _handler = new RecordingHandler(request => _answer(request));
         var services = new ServiceCollection().AddLogging().AddUserSettingsStorage();

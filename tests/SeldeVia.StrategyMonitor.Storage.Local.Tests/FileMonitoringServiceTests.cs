@@ -1,8 +1,10 @@
+using System.Text;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using SeldeVia.StrategyMonitor.Domain;
 using SeldeVia.StrategyMonitor.Domain.Events;
 using SeldeVia.StrategyMonitor.Storage.Local.Events;
+using SeldeVia.StrategyMonitor.Tests;
 
 namespace SeldeVia.StrategyMonitor.Storage.Local.Tests;
 
@@ -16,6 +18,8 @@ public sealed class FileMonitoringServiceTests : IAsyncLifetime
 
     public FileMonitoringServiceTests()
     {
+        // Position files are read as code page 950.
+        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         _services = new ServiceCollection()
             .AddLogging()
             .AddSingleton(_messenger)
