@@ -149,7 +149,7 @@ internal static class Api
             }
         });
 
-        // A placed order is filled at once: it records the order and its transaction and pushes
+        // A placed order is filled at once: it records the order and its transaction (in UTC) and pushes
         // OrderExecuted to every hub connection of the account.
         api.MapPost("/strategies/{id:int}/orders", async (HttpContext context, int id, OrderBody body, Store store, IHubContext<StrategyHub> hub) =>
         {
@@ -172,7 +172,7 @@ internal static class Api
                 order = new Order(store.NextId(), id, body.Symbol, body.Price, now, now, body.Qty, side, "Filled",
                     body.PositionType ?? "A", body.OrderType ?? "Market", body.TimeInForce ?? "IOC");
                 transaction = new Transaction(store.NextId(), id, order.Id, body.Symbol, (double)body.Price, 0, 0,
-                    now.LocalDateTime, body.Qty, side, order.PositionType, false);
+                    now.UtcDateTime, body.Qty, side, order.PositionType, false);
                 store.Orders.Add(order);
                 store.Transactions.Add(transaction);
             }

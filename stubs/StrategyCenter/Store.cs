@@ -32,7 +32,7 @@ public sealed record Transaction(int Id, int StrategyId, int OrderId, string Sym
     double Tax, DateTime Datetime, double Qty, string Bs, string PositionType, bool Simulated);
 
 public sealed record PositionLog(Guid Id, Guid PreviousLogId, int StrategyId, string Symbol, int PreviousPosition,
-    int CurrentPosition, decimal Price, DateTimeOffset Datetime);
+    int CurrentPosition, decimal Price, DateTime Datetime);
 
 /// <summary>What one hub connection (one monitor) last reported.</summary>
 public sealed class MonitorState(string account, string hostName)

@@ -40,7 +40,7 @@ public sealed class StrategyHub(Store store, IConfiguration configuration) : Hub
     }
 
     /// <summary>
-    /// Logs the new position of one of the caller's strategies, answers the caller with
+    /// Logs the new position of one of the caller's strategies (its time in UTC), answers the caller with
     /// ChangePositionResponse and pushes PositionChanged to the account; a strategy that is not
     /// the caller's or a target beyond its MaxPosition is refused in the answer.
     /// </summary>
@@ -63,7 +63,7 @@ public sealed class StrategyHub(Store store, IConfiguration configuration) : Hub
             {
                 var last = store.PositionLogs.LastOrDefault(l => l.StrategyId == strategy.Id);
                 log = new PositionLog(Guid.NewGuid(), last?.Id ?? Guid.Empty, strategy.Id, request.Data.Symbol,
-                    last?.CurrentPosition ?? 0, request.Data.TargetPosition, request.Data.Price, request.Data.Datetime);
+                    last?.CurrentPosition ?? 0, request.Data.TargetPosition, request.Data.Price, request.Data.Datetime.UtcDateTime);
                 store.PositionLogs.Add(log);
             }
         }

@@ -128,7 +128,7 @@ public sealed class SignInTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task After_sign_in_the_console_loads_that_accounts_strategies_from_the_saved_server()
+    public async Task After_sign_in_the_console_loads_that_accounts_strategies_with_their_last_position_from_the_saved_server()
     {
         var page = await OpenPageAsync();
         (page.Account, page.Password) = ("tester", "tester-password");
@@ -147,12 +147,22 @@ public sealed class SignInTests : IAsyncLifetime
             BarType = Resolution.Minutes.ToString(), InitialCapital = 100_000, MaxPosition = 1, Currency = Currencies.TWD.ToString(),
         });
         Assert.True(created.IsSuccess, created.IsFailure ? created.Error.Message : null);
+        // As a position file's change goes to the server: its time in the users' zone (UTC+8).
+        var hub = _services.GetRequiredService<ISignalRService>();
+        Assert.True((await hub.EstablishConnectionAsync()).IsSuccess);
+        var changedAt = new DateTimeOffset(2024, 5, 1, 9, 5, 0, TimeSpan.FromHours(8));
+        Assert.True((await hub.ChangePositionAsync(new ChangePositionRequest
+        {
+            Data = new() { StrategyId = created.Value.Id, TargetPosition = 1, Datetime = changedAt, LastFileWriteTime = changedAt, Symbol = "TXF", Price = 17000m },
+        })).IsSuccess);
+        await hub.DisconnectAsync();
 
         var listed = await resources.ListStrategiesByUserAsync(user.UserAccount!);
 
         Assert.True(listed.IsSuccess, listed.IsFailure ? listed.Error.Message : null);
         var model = Assert.Single(listed.Value).MapToStrategyModel();
         Assert.Equal((created.Value.Id, "Breakout", "TX"), (model.Id, model.Name, model.Symbol));
-        Assert.Equal((Resolution.Minutes, Currencies.TWD, 100_000, "0"), (model.Resolution, model.Currency, model.InitialCapital, model.CurrentPositionServer));
+        Assert.Equal((Resolution.Minutes, Currencies.TWD, 100_000, "1"), (model.Resolution, model.Currency, model.InitialCapital, model.CurrentPositionServer));
+        Assert.Equal(changedAt, model.LastPositionChangedTime);
     }
 }

@@ -78,15 +78,17 @@ public sealed class ResourceServiceTests : StandInTests
             Symbol = "TXF", Price = 21000m, Quantity = 1, TradeType = "S", PositionType = "A", OrderType = "Market", TimeInForce = "IOC",
         });
 
-        var today = await resources.ListStrategyTransactionsAsync(strategy.Id, DateTime.Today, DateTime.Today);
-        var yesterday = await resources.ListStrategyTransactionsAsync(strategy.Id, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1));
+        // The server keeps the fill time in UTC, so the fill falls on the UTC day.
+        var day = DateTime.UtcNow.Date;
+        var today = await resources.ListStrategyTransactionsAsync(strategy.Id, day, day);
+        var yesterday = await resources.ListStrategyTransactionsAsync(strategy.Id, day.AddDays(-1), day.AddDays(-1));
         var cleared = await resources.ClearStrategyTransactionsAsync(strategy.Id);
 
         var transaction = Assert.Single(today.Value.Data);
         Assert.Equal((strategy.Id, "TXF", 21000d, 1d, "S"), (transaction.StrategyId, transaction.Symbol, transaction.Price, transaction.Qty, transaction.Bs));
         Assert.Empty(yesterday.Value.Data);
         Assert.True(cleared.IsSuccess);
-        Assert.Empty((await resources.ListStrategyTransactionsAsync(strategy.Id, DateTime.Today, DateTime.Today)).Value.Data);
+        Assert.Empty((await resources.ListStrategyTransactionsAsync(strategy.Id, day, day)).Value.Data);
     }
 
     [Fact]
