@@ -10,7 +10,7 @@ public sealed record LoginBody(string? Username, string? Account, string? Passwo
 public sealed record StrategyBody(string? Name, string? DisplayName, string? SymbolRoot, string? Description,
     int BarInterval, string? BarType, decimal InitialCapital, int MaxPosition, string? Currency);
 
-public sealed record OrderBody(string? Symbol, decimal Price, int Qty, string? Bs, string? TradeType,
+public sealed record OrderBody(string? Symbol, decimal Price, int Qty, string? Bs,
     string? PositionType, string? OrderType, string? TimeInForce);
 
 public sealed record HistoryOrder(DateTime Datetime, string? Symbol, double Price, int Qty);
@@ -153,7 +153,7 @@ internal static class Api
         // OrderExecuted to every hub connection of the account.
         api.MapPost("/strategies/{id:int}/orders", async (HttpContext context, int id, OrderBody body, Store store, IHubContext<StrategyHub> hub) =>
         {
-            var side = body.Bs ?? body.TradeType;
+            var side = body.Bs;
             if (string.IsNullOrWhiteSpace(body.Symbol) || body.Qty <= 0 || body.Price < 0 || side is not ("B" or "S"))
             {
                 return Problem(context, 400, "Bad Request", "An order needs a symbol, a positive qty, a price of 0 or more and side B or S.");

@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Newtonsoft.Json;
 
 namespace SeldeVia.StrategyMonitor.Resources.Contracts
 {
@@ -9,14 +8,10 @@ namespace SeldeVia.StrategyMonitor.Resources.Contracts
 
         public required decimal Price { get; init; }
 
-        /// <summary>
-        /// Qty uses a System.Text.Json attribute while bs uses a Newtonsoft one, so each rename
-        /// applies only under its own serializer.
-        /// </summary>
         [JsonPropertyName("qty")]
         public required int Quantity { get; init; }
 
-        [JsonProperty("bs")]
+        [JsonPropertyName("bs")]
         public required string TradeType { get; init; }
 
         public required string PositionType { get; init; }
