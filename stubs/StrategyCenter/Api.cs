@@ -231,7 +231,6 @@ internal static class Api
     private static IResult? Invalid(HttpContext context, StrategyBody body, Store store, Strategy? current)
     {
         var detail = string.IsNullOrWhiteSpace(body.Name) ? "Name is required."
-            : string.IsNullOrWhiteSpace(body.DisplayName) ? "DisplayName is required."
             : !store.Instruments.Contains(body.SymbolRoot ?? "") ? $"Unknown symbol root '{body.SymbolRoot}'."
             : body.BarInterval <= 0 || body.MaxPosition <= 0 || body.InitialCapital <= 0 ? "BarInterval, MaxPosition and InitialCapital must be positive."
             : null;
@@ -247,7 +246,7 @@ internal static class Api
     private static void Apply(Strategy strategy, StrategyBody body)
     {
         strategy.Name = body.Name!;
-        strategy.DisplayName = body.DisplayName!;
+        strategy.DisplayName = body.DisplayName ?? "";
         strategy.SymbolRoot = body.SymbolRoot!;
         strategy.Description = body.Description ?? "";
         strategy.BarInterval = body.BarInterval;
