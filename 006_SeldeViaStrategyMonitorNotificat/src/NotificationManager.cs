@@ -49,12 +49,11 @@ internal sealed class NotificationManager(
             return Result.Failure(error);
         }
 
-        // A disabled or unconfigured service counts as success, not failure, so callers cannot
-        // tell skipped from sent.
+        // A disabled or unconfigured service is a failure, so callers can tell skipped from sent.
         if (service.IsEnabled())
         {
             return await service.SendAsync(content, cancellationToken);
         }
-        return Result.Success;
+        return Result.Failure(Error.Invalid($"Service {typeof(TService).Name} is off or has no credentials."));
     }
 }
