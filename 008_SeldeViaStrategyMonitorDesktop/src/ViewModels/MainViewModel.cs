@@ -117,6 +117,7 @@ public sealed partial class MainViewModel : ObservableRecipient
             {
                 strategy.PropertyChanged += OnStrategyPropertyChanged;
             }
+            UpdateStrategyStats();
         };
 
         _messenger.Register<UserLoggedInMessage>(this, HandleUserLoggedInDomainEventAsync);
@@ -808,6 +809,7 @@ public sealed partial class MainViewModel : ObservableRecipient
         var result = await _signalRService.EstablishConnectionAsync();
         if (result.IsFailure)
         {
+            CanConnect = true;
             MessageBox.ShowFailureResult(result);
         }
         BaseAddress = settings.StrategyCenterUrl;
