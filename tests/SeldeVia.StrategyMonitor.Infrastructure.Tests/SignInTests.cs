@@ -68,18 +68,23 @@ public sealed class SignInTests : IAsyncLifetime
         Assert.Equal(ErrorType.Unauthorized, afterClear.Error.Type);
     }
 
-    public enum Server { Running, Unreachable, None }
+    public enum Server { Running, Unreachable, None, NoScheme, HostAsScheme }
 
     [Theory]
     [InlineData(Server.Running, "StrategyCenter.Unauthorized", ErrorType.Unauthorized)]
     [InlineData(Server.Unreachable, "StrategyCenter.ConnectionError", ErrorType.Unavailable)]
     [InlineData(Server.None, "StrategyCenter.NotConfigured", ErrorType.Unexpected)]
+    [InlineData(Server.NoScheme, "StrategyCenter.InvalidUrl", ErrorType.Invalid)]
+    [InlineData(Server.HostAsScheme, "StrategyCenter.InvalidUrl", ErrorType.Invalid)]
     public async Task SignIn_fails_without_touching_the_current_user_or_server(Server server, string code, ErrorType type)
     {
         var url = server switch
         {
             Server.Running => ServerUrl,
             Server.Unreachable => ClosedLoopbackUrl(),
+            // Typed without "http://": no scheme at all, or the host read as the scheme.
+            Server.NoScheme => ServerUrl["http://".Length..],
+            Server.HostAsScheme => "localhost:" + new Uri(ServerUrl).Port,
             _ => null,
         };
 

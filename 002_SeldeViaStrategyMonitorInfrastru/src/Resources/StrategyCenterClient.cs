@@ -25,6 +25,10 @@ public sealed class StrategyCenterClient : IStrategyCenterClient
             DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull
         };
 
+    private static readonly Error InvalidServerUrl = Error.Invalid(
+        "StrategyCenter.InvalidUrl",
+        "伺服器位址格式錯誤,請輸入含 http:// 或 https:// 的完整位址。");
+
     private HttpClient _httpClient;
     private ICurrentServerUrl _currentServerUrl;
     private ILogger<StrategyCenterClient> _logger;
@@ -98,7 +102,17 @@ public sealed class StrategyCenterClient : IStrategyCenterClient
         where TResponse : class
     {
         // Null only when no override, no current server URL and no configured address exist.
-        var requestUri = TryBuildRequestUri(path, serverUrlOverride);
+        Uri? requestUri;
+        try
+        {
+            requestUri = TryBuildRequestUri(path, serverUrlOverride);
+        }
+        catch (UriFormatException exception)
+        {
+            _logger.LogWarning(exception, "StrategyCenter 位址格式錯誤,無法發送 {Method} {Path}。", method, path);
+            return Result<TResponse>.Failure(InvalidServerUrl);
+        }
+
         if (requestUri is null)
         {
             _logger.LogError(
@@ -159,6 +173,12 @@ public sealed class StrategyCenterClient : IStrategyCenterClient
                     "StrategyCenter.ConnectionError",
                     "無法連接到服務器,請稍後再試。"));
         }
+        catch (NotSupportedException exception)
+        {
+            // A scheme other than http or https, e.g. "localhost:5080" read as the scheme "localhost".
+            _logger.LogWarning(exception, "StrategyCenter 位址格式錯誤,無法發送 {Method} {Path}。", method, path);
+            return Result<TResponse>.Failure(InvalidServerUrl);
+        }
         catch (TaskCanceledException exception)
             when (!cancellationToken.IsCancellationRequested)
         {
@@ -178,7 +198,7 @@ public sealed class StrategyCenterClient : IStrategyCenterClient
     /// <summary>
     /// Precedence: explicit override, then the session's current server URL, then the first
     /// configured address. Whitespace-only strings count as absent. A malformed URL throws
-    /// UriFormatException, which is not caught here.
+    /// UriFormatException, which SendRequestAsync turns into an Invalid failure.
     /// </summary>
     private Uri? TryBuildRequestUri(string path, string? serverUrlOverride)
     {
