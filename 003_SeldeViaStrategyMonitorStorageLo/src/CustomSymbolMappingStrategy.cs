@@ -65,14 +65,23 @@ public partial class CustomSymbolMappingStrategy : ISymbolMappingStrategy, IDisp
     /// </summary>
     private void LoadSettings()
     {
-        // 若檔案不存在或內容為空白，直接建立新物件
-        if (!fsWrapper.File.Exists(settingsPath) || string.IsNullOrWhiteSpace(fsWrapper.File.ReadAllText(settingsPath)))
+        string json;
+        try
         {
-            _settings = new SymbolMappingSettings();
+            // 若檔案不存在或內容為空白，直接建立新物件
+            if (!fsWrapper.File.Exists(settingsPath) || string.IsNullOrWhiteSpace(fsWrapper.File.ReadAllText(settingsPath)))
+            {
+                _settings = new SymbolMappingSettings();
+                return;
+            }
+
+            json = fsWrapper.File.ReadAllText(settingsPath);
+        }
+        catch (IOException)
+        {
+            // Still held open by its writer: the current table stays until the next change.
             return;
         }
-
-        string json = fsWrapper.File.ReadAllText(settingsPath);
 
         try
         {

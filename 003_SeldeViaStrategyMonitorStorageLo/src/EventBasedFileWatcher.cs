@@ -71,6 +71,7 @@ public sealed class EventBasedFileWatcher<TRawData> : LocalFileMonitor<TRawData>
         _disposed = true;
 
         _fileSystemWatcher.Changed -= OnFileChanged;
+        _fileSystemWatcher.Dispose();
 
         _parser = null;
     }

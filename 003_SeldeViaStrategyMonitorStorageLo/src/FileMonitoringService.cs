@@ -90,7 +90,7 @@ internal sealed class FileMonitoringService : IFileMonitoringService
         if (_multiChartsPositionFileMonitor is null)
         {
             // Position files (*.pos) are polled on a timer; only the last line matters, as the
-            // handler reads the first parsed row.
+            // handler reads the last parsed row.
             _multiChartsPositionFileMonitor = new FileWatcherBuilder<MultiChartsPositionRawData>()
                .WithName("MultiCharts")
                .WatchingTo(settings.MultiChartsPath)
@@ -229,8 +229,9 @@ internal sealed class FileMonitoringService : IFileMonitoringService
 
     private void HandleMultiChartsPositionChanged(object? sender, RawDataEvent<MultiChartsPositionRawData> e)
     {
-        // First() throws if the event carries no rows.
-        MultiChartsPositionRawData data = e.RawData.First();
+        // The newest of the rows read is the current position. Last() throws if the event carries
+        // no rows.
+        MultiChartsPositionRawData data = e.RawData.Last();
         // false keeps the full mapped symbol rather than reducing it to its root.
         string symbol = MultiChartsSymbolMapper.ToSymbol(data.Symbol, false);
 

@@ -63,8 +63,8 @@ public sealed class TimerBasedFileWatcher<TRawData> : LocalFileMonitor<TRawData>
                 break;
             }
 
-            // The filters are joined with '|' into a single search pattern.
-            var files = Directory.GetFiles(MonitoringDirectory, string.Join('|', Filters));
+            // Each filter is its own search pattern; a file that several match is read once.
+            var files = Filters.SelectMany(filter => Directory.GetFiles(MonitoringDirectory, filter)).Distinct();
             foreach (var file in files)
             {
                 try

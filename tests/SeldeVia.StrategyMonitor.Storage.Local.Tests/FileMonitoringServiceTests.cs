@@ -106,9 +106,31 @@ public sealed class FileMonitoringServiceTests : IAsyncLifetime
         await Task.Delay(1500);
         Assert.Single(changes.Items);
 
-        Put(@"C:\mc-changes", "Breakout.pos", [.. lines, "2025-06-10 13:45:00,TXF1,22030,0"]);
+        // Two lines gained between polls: the newest is the current position.
+        Put(@"C:\mc-changes", "Breakout.pos", [.. lines, "2025-06-10 13:40:00,TXF1,22020,1", "2025-06-10 13:45:00,TXF1,22030,0"]);
         await UserFolders.Until(() => changes.Items.Count == 2);
         Assert.Equal(0, changes.Items.Last().CurrentPosition);
+    }
+
+    [Fact]
+    public async Task A_polling_monitor_with_two_filters_reads_the_files_of_each()
+    {
+        var read = new System.Collections.Concurrent.ConcurrentBag<string>();
+        using var monitor = new FileWatcherBuilder<MultiChartsPositionRawData>()
+            .WithName("two filters")
+            .WatchingTo(@"C:\mc-filters")
+            .WithFilter("*.pos")
+            .WithFilter("*.txt")
+            .ParseAs(builder => builder.WithMapper(new MultiChartsPositionMapper()))
+            .BasedOn(Enums.FileWatcherTriggerMode.Time)
+            .NotifyTo((_, e) => read.Add(Path.GetFileName(e.Path)))
+            .Build();
+        Put(@"C:\mc-filters", "A.pos", "2025-06-10 09:00:00,TXF1,22000,1");
+        Put(@"C:\mc-filters", "B.txt", "2025-06-10 09:00:00,TXF1,22000,2");
+
+        monitor.Start();
+
+        await UserFolders.Until(() => read.Contains("A.pos") && read.Contains("B.txt"));
     }
 
     [Fact]
@@ -148,6 +170,13 @@ public sealed class FileMonitoringServiceTests : IAsyncLifetime
         var execution = executions.Items.First();
         Assert.Equal(("Orders", "Breakout", "2330", "Buy", 2m, 601.5m),
             (execution.FileName, execution.StrategyName, execution.Symbol, execution.TradeType, execution.Quantity, execution.Price));
+
+        // Two executions written at once are both sent, and the first is not sent again.
+        File.AppendAllText(Path.Combine(@"C:\xq", "Orders.exc"),
+            "2025-06-10 10:20:00,2330.TW,Breakout,Sell,1,603,590,620\n2025-06-10 10:21:00,2330.TW,Trend,Buy,3,604,590,620\n");
+        await UserFolders.Until(() => executions.Items.Count >= 3);
+        await Task.Delay(500);
+        Assert.Equal(["Breakout", "Breakout", "Trend"], executions.Items.Select(e => e.StrategyName));
         await monitor.StopAsync();
         GC.KeepAlive(executions);
     }

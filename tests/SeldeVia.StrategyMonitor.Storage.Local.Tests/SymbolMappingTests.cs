@@ -33,6 +33,16 @@ public sealed class SymbolMappingTests
         await UserFolders.Until(() => MultiChartsSymbolMapper.ToSymbol("ZZF2", false) == "ZZ-1");
         Assert.Equal("ZZ", MultiChartsSymbolMapper.ToSymbol("zzf2", true));
         await UserFolders.Until(() => MultiChartsSymbolMapper.ToSymbol("CLZ25", true) == "CL");
+
+        // Written while an editor still holds it open: the table stays as it was.
+        using (var editor = new FileStream(jsonFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+        {
+            editor.SetLength(0);
+            editor.Write("""{"SymbolMappings":[]}"""u8);
+            editor.Flush();
+            await Task.Delay(1000);
+        }
+        Assert.Equal("CL", MultiChartsSymbolMapper.ToSymbol("CLZ25", true));
     }
 
     [Fact]

@@ -55,6 +55,9 @@ public abstract class LocalFileMonitor<TRawData> : ILocalFileMonitor<TRawData>
 
     protected int _lastLineIndex = 0;
 
+    // 记录每个策略文件上次读取时的行数
+    private readonly Dictionary<string, int> _lineCounts = new();
+
     protected IRawDataParser<TRawData> _parser;
     protected volatile bool _disposed;
 
@@ -82,6 +85,7 @@ public abstract class LocalFileMonitor<TRawData> : ILocalFileMonitor<TRawData>
     protected virtual void ClearCache()
     {
         _cache.Clear();
+        _lineCounts.Clear();
     }
 
     protected void RaiseRawDataEvent(object sender, string path, IEnumerable<TRawData> rawData, DateTime lastWriteTime)
@@ -148,10 +152,14 @@ public abstract class LocalFileMonitor<TRawData> : ILocalFileMonitor<TRawData>
             if (IsSameContent(strategyName, id)) return;
 
             _cache[strategyName] = id;
-            // Later parsing starts at this index, so only the final line of the processed list is
-            // read. For example, 10 lines give index 9 and one parsed line. Without this flag the
-            // field keeps whatever value it last held.
-            _lastLineIndex = lines.Count - 1;
+            // Later parsing starts at this index: at the lines the file gained since its last read,
+            // or at its final line on a first read or when it did not grow. For example, 10 lines
+            // after 7 give index 7 and three parsed lines; 10 lines read first give index 9 and one.
+            // Without this flag the field keeps whatever value it last held.
+            _lastLineIndex = _lineCounts.TryGetValue(strategyName, out var lastCount) && lastCount < lines.Count
+                ? lastCount
+                : lines.Count - 1;
+            _lineCounts[strategyName] = lines.Count;
         }
 
         var rawData = new List<TRawData>();
