@@ -90,10 +90,7 @@ internal sealed class VelopackUpdateService(string distributionUrl) : IUpdateSer
                 return Result<ReleaseInfo>.With(ReleaseInfo.Empty);
             }
 
-            // 自動下載
-            await updateManager.DownloadUpdatesAsync(updateInfo);
-            // 應用更新（會重新啟動應用程式）
-            updateManager.ApplyUpdatesAndRestart(updateInfo);
+            // Only reports the release; DownloadReleaseAsync and ApplyRelease download and apply it.
             var _ = updateInfo.TargetFullRelease; // 最新版本的檔案資訊
 
             return Result<ReleaseInfo>.With(new ReleaseInfo { HasNewVersion = true, UpdateInfo = updateInfo });
