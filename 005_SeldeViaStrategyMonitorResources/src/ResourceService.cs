@@ -25,8 +25,8 @@ internal sealed class ResourceService(ILogger<ResourceService> _logger, IHttpCli
 
     public async Task<Result<IEnumerable<StrategyWithLastLogResponse>>> ListStrategiesByUserAsync(string username, CancellationToken cancellationToken = default)
     {
-        // The username goes into the query string without escaping.
-        var query = $"api/strategies/position?account={username}";
+        // The username is escaped, so '&', '#' or a space stays part of the account.
+        var query = $"api/strategies/position?account={Uri.EscapeDataString(username)}";
         var response = await _httpClient.GetAsync(query, cancellationToken);
         return await HandleResponseAsync<IEnumerable<StrategyWithLastLogResponse>>(response, cancellationToken);
     }

@@ -114,18 +114,29 @@ internal sealed partial class SignalRService(
         // connection.
         if (_connection == null)
         {
-            _connection = new HubConnectionBuilder()
-                .WithUrl(url,
-                    options =>
-                    {
-                        // Read on every negotiate and reconnect rather than captured once, so a
-                        // refreshed token is picked up without rebuilding the connection.
-                        options.AccessTokenProvider =
-                            () => Task.FromResult(_currentUser.Current?.AccessToken);
-                    })
-                .WithAutomaticReconnect(new RetryPolicy())
-                .Build();
+            try
+            {
+                _connection = new HubConnectionBuilder()
+                    .WithUrl(url,
+                        options =>
+                        {
+                            // Read on every negotiate and reconnect rather than captured once, so a
+                            // refreshed token is picked up without rebuilding the connection.
+                            options.AccessTokenProvider =
+                                () => Task.FromResult(_currentUser.Current?.AccessToken);
+                        })
+                    .WithAutomaticReconnect(new RetryPolicy())
+                    .Build();
+            }
+            catch (UriFormatException)
+            {
+                // The URL is parsed here, when the connection is built.
+                _logger.LogError("Failed to connect to SignalR server. Invalid server url: {Url}", url);
+                return Result.Failure(Error.Invalid("Invalid server url"));
+            }
         }
+
+        var connection = _connection;
 
         // See:
         // https://learn.microsoft.com/en-us/aspnet/core/signalr/dotnet-client?view=aspnetcore-8.0&tabs=visual-studio#handle-connection-lifetime-events
@@ -146,16 +157,18 @@ internal sealed partial class SignalRService(
 
         // Raised only after automatic reconnect has given up or the connection was stopped, so the
         // connection is disposed and cleared here and a new EstablishConnectionAsync call is
-        // needed.
+        // needed. It runs later on the thread pool, when a newer connection may have replaced this
+        // one: that one is left alone.
         _connection.Closed += async exception =>
         {
             _logger.LogError(exception, "SignalR connection closed");
 
-            // Dispose current connection since automatic reconnect is over.
-            await _connection!.DisposeAsync();
-            _connection = null;
-
-            _messenger.Send(new Contracts.SignalRDisconnectedNotification());
+            // Dispose this connection since automatic reconnect is over.
+            await connection.DisposeAsync();
+            if (Interlocked.CompareExchange(ref _connection, null, connection) == connection)
+            {
+                _messenger.Send(new Contracts.SignalRDisconnectedNotification());
+            }
         };
 
         // The int payload is ignored; only the arrival of a heartbeat is forwarded.

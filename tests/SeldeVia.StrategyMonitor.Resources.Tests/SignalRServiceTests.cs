@@ -1,5 +1,6 @@
 using SeldeVia.SharedKernel;
 using SeldeVia.SharedKernel.Monads;
+using SeldeVia.StrategyMonitor.Domain;
 using SeldeVia.StrategyMonitor.Resources.Contracts;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -20,6 +21,26 @@ public sealed class SignalRServiceTests : StandInTests
 
         Assert.True(hub.IsConnected);
         await heartbeat;
+
+        // Connecting again replaces the connection; closing the old one leaves the new one running.
+        await ConnectAsync();
+        await Task.Delay(500);
+        Assert.True(hub.IsConnected);
+        await Next<HeartbeatNotification>();
+    }
+
+    [Fact]
+    public async Task A_saved_server_address_without_its_scheme_fails_as_invalid()
+    {
+        await SignInAsync();
+        Services.GetRequiredService<IUserSettingsStorageManager>()
+            .Write(new UserSettings { Username = "tester", StrategyCenterUrl = Url["http://".Length..] });
+        var hub = Services.GetRequiredService<ISignalRService>();
+
+        var result = await hub.EstablishConnectionAsync();
+
+        Assert.Equal(ErrorType.Invalid, result.Error.Type);
+        Assert.False(hub.IsConnected);
     }
 
     [Fact]
