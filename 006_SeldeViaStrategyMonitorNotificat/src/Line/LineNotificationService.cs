@@ -41,23 +41,17 @@ internal sealed class LineNotificationService(
             return Result.Failure(error);
         }
 
-        // Remove existing Authorization header if it exists
-        if (_httpClient.DefaultRequestHeaders.Contains("Authorization"))
-        {
-            // DefaultRequestHeaders.Add throws when the header already exists, so the old value
-            // must be removed first; this lets the token change between calls on the same client.
-            _httpClient.DefaultRequestHeaders.Remove("Authorization");
-        }
-
-        // Add new Authorization header
-        _httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {settings.LineNotifyToken}");
-
         // Form-encoded body with the message percent-escaped; a null message is sent as an empty
         // message field.
         var content = new StringContent($"message={Uri.EscapeDataString(message ?? string.Empty)}", System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
+
+        // The token goes on this request alone, so sends running at once on the shared client
+        // never change each other's headers, and it may change between calls.
+        using var request = new HttpRequestMessage(HttpMethod.Post, "https://notify-api.line.me/api/notify") { Content = content };
+        request.Headers.Add("Authorization", $"Bearer {settings.LineNotifyToken}");
         try
         {
-            var response = await _httpClient.PostAsync("https://notify-api.line.me/api/notify", content, cancellationToken);
+            var response = await _httpClient.SendAsync(request, cancellationToken);
             if (!response.IsSuccessStatusCode)
             {
                 // The response body becomes the error text, so the caller sees the service's own
