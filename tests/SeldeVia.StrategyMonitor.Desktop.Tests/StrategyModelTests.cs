@@ -90,18 +90,23 @@ public sealed class StrategyModelTests
     }
 
     [Fact]
-    public void An_execution_file_refreshes_times_and_price_but_not_the_local_position()
+    public async Task An_execution_file_refreshes_times_and_price_but_not_the_local_position()
     {
         var model = new StrategyModel().WithCurrentPositionLocal(1);
-
-        model.UpdateWithFileEvent(new ExecutionFileChangedDomainEvent
+        var execution = new ExecutionFileChangedDomainEvent
         {
             FileName = "xq", FilePath = "/xq/xq.exc", LastWroteAt = DateTimeOffset.Now, DateTime = DateTime.Now,
             Symbol = "2330", TradeType = "Buy", Quantity = 1m, Price = 600m, StrategyName = "Breakout",
-        });
+        };
+        await Task.Delay(50);
+
+        model.UpdateWithFileEvent(execution);
 
         Assert.Equal(("1", 600m), (model.CurrentPositionLocal, model.LastPrice));
         Assert.NotNull(model.FileWroteAt);
+        // The time the event occurred, not the time it was read.
+        Assert.Equal(execution.OccurredTime, model.FilePositionUpdatedAt);
+        Assert.True(DateTimeOffset.UtcNow - execution.OccurredTime >= TimeSpan.FromMilliseconds(50));
     }
 
     [Fact]

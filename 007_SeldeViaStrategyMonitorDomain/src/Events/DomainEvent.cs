@@ -7,5 +7,5 @@ namespace SeldeVia.StrategyMonitor.Domain.Events;
 /// </summary>
 public abstract record DomainEvent : IDomainEvent
 {
-    public DateTimeOffset OccurredTime => DateTimeOffset.UtcNow;
+    public DateTimeOffset OccurredTime { get; } = DateTimeOffset.UtcNow;
 }
