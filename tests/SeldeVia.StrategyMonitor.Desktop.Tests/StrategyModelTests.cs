@@ -110,7 +110,7 @@ public sealed class StrategyModelTests
     }
 
     [Fact]
-    public void Refreshing_from_the_server_updates_fields_and_server_position_but_keeps_the_status()
+    public void Refreshing_from_the_server_updates_fields_and_server_position_and_the_status()
     {
         var model = Response(serverPosition: 2).MapToStrategyModel();
         model.UpdateWithFileEvent(FileEvent(2));
@@ -119,7 +119,7 @@ public sealed class StrategyModelTests
 
         Assert.True(result.IsSuccess);
         Assert.Equal(("Breakout2", "3"), (model.Name, model.CurrentPositionServer));
-        Assert.Equal(StrategySyncStatus.Synced, model.SyncStatus);
+        Assert.Equal(StrategySyncStatus.Diff, model.SyncStatus);
     }
 
     [Theory]

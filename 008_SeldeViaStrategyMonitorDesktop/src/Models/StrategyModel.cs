@@ -54,9 +54,9 @@ public sealed partial class StrategyModel : ObservableObject
 
         if (response.PositionChange != null)
         {
-            // Sets only the server position and its change time. It does not call UpdateStatus, so
-            // SyncStatus keeps its previous value.
+            // Sets the server position and its change time, then compares it with the file's.
             UpdateWithPositionChangeLog(response.PositionChange);
+            UpdateStatus();
         }
 
         return Result.Success;

@@ -113,7 +113,15 @@ public sealed class StartupDialogCoordinator : IStartupDialogCoordinator, IDispo
             return;
         }
 
-        await this.ShowStartupDialogAsync(kind).ConfigureAwait(true);
+        // The caller discards this task, so any failure is logged here, as on the update path.
+        try
+        {
+            await this.ShowStartupDialogAsync(kind).ConfigureAwait(true);
+        }
+        catch (Exception ex)
+        {
+            this._logger.LogError(ex, "顯示啟動對話框時發生例外。");
+        }
     }
 
     private async Task DispatchAndShowUpdateDialogAsync(UpdateInfo info, bool isForced)

@@ -64,6 +64,7 @@ public sealed partial class MainViewModel : ObservableRecipient
     [ObservableProperty] private DateTime _currentTime;
 
     private DateTime? _connectionStartedTime = null;
+    private readonly object _strategiesLock = new();
 
     public MainViewModel(
         ISignalRService signalRService,
@@ -92,10 +93,10 @@ public sealed partial class MainViewModel : ObservableRecipient
         RegisterHandlers();
         
         // Each collection gets its own lock so it can be changed from non-UI threads while the
-        // view is bound to it. Messenger handlers and service callbacks may not run on the
-        // dispatcher.
-        BindingOperations.EnableCollectionSynchronization(Strategies, new object());
-        BindingOperations.EnableCollectionSynchronization(Logs, new object());
+        // view is bound to it: the view takes it to read, and every change holds it. Messenger
+        // handlers and service callbacks may not run on the dispatcher.
+        BindingOperations.EnableCollectionSynchronization(Strategies, _strategiesLock);
+        BindingOperations.EnableCollectionSynchronization(Logs, _loggerLock);
     }
 
     private void RegisterHandlers()
@@ -181,7 +182,10 @@ public sealed partial class MainViewModel : ObservableRecipient
             }
             else if (!ignoreNewData)
             {
-                Strategies.Add(StrategyModelMapping.MapToStrategyModel(update));
+                lock (_strategiesLock)
+                {
+                    Strategies.Add(StrategyModelMapping.MapToStrategyModel(update));
+                }
             }
         }
     }
@@ -221,7 +225,10 @@ public sealed partial class MainViewModel : ObservableRecipient
     [RelayCommand]
     private void ClearLogs()
     {
-        Logs.Clear();
+        lock (_loggerLock)
+        {
+            Logs.Clear();
+        }
     }
 
     [RelayCommand]
@@ -240,8 +247,15 @@ public sealed partial class MainViewModel : ObservableRecipient
     private async Task ReloadStrategiesAsync()
     {
         // The list is emptied before the fetch, so if the server call fails the list stays empty
-        // until the next reload.
-        Strategies.Clear();
+        // until the next reload. A reset names no old items, so they are unsubscribed here.
+        lock (_strategiesLock)
+        {
+            foreach (var strategy in Strategies)
+            {
+                strategy.PropertyChanged -= OnStrategyPropertyChanged;
+            }
+            Strategies.Clear();
+        }
         var result = await _resourceService.ListStrategiesByUserAsync(_currentUser.UserAccount);
         if (result.IsFailure)
         {
@@ -251,7 +265,10 @@ public sealed partial class MainViewModel : ObservableRecipient
 
         foreach (var update in result.Value)
         {
-            Strategies.Add(StrategyModelMapping.MapToStrategyModel(update));
+            lock (_strategiesLock)
+            {
+                Strategies.Add(StrategyModelMapping.MapToStrategyModel(update));
+            }
         }
     }
 
@@ -266,7 +283,11 @@ public sealed partial class MainViewModel : ObservableRecipient
             return;
         }
         await _monitoringService.StopAsync();
-        await _monitoringService.StartAsync();
+        var result = await _monitoringService.StartAsync();
+        if (result.IsFailure)
+        {
+            MessageBox.ShowFailureResult(result);
+        }
     }
 
     [RelayCommand]
@@ -302,24 +323,29 @@ public sealed partial class MainViewModel : ObservableRecipient
     [RelayCommand(CanExecute = nameof(CanDelete))]
     private async Task RemoveStrategyAsync()
     {
-        if (SelectedStrategy is null)
+        // The selection may change while the request runs, so the strategy is kept here.
+        var strategy = SelectedStrategy;
+        if (strategy is null)
         {
             return;
         }
-        if (!MessageBox.RequestConfirm($"確定要刪除策略 '{SelectedStrategy.Id}' ?"))
+        if (!MessageBox.RequestConfirm($"確定要刪除策略 '{strategy.Id}' ?"))
         {
             return;
         }
         
-        var result = await _resourceService.DeleteStrategyAsync(SelectedStrategy.Id);
+        var result = await _resourceService.DeleteStrategyAsync(strategy.Id);
         if (result.IsFailure)
         {
             MessageBox.ShowFailureResult(result);
             return;
         }
         // The local entry is removed only after the server confirms the delete.
-        MessageBox.ShowSuccess($"策略 '{SelectedStrategy.Id}' 刪除成功");
-        Strategies.Remove(SelectedStrategy);
+        MessageBox.ShowSuccess($"策略 '{strategy.Id}' 刪除成功");
+        lock (_strategiesLock)
+        {
+            Strategies.Remove(strategy);
+        }
     }
 
     private bool CanDelete()
@@ -562,17 +588,21 @@ public sealed partial class MainViewModel : ObservableRecipient
     {
         // Trimming starts once adding would reach MaxLogs. For example, at 1999 entries the oldest
         // 500 are removed, leaving 1500 after the add. Removals and the add are both queued on the
-        // dispatcher, so Count does not yet reflect pending operations.
-        if (Logs.Count + 1 >= MaxLogs)
+        // dispatcher, so Count does not yet reflect pending operations. The list is read here, on
+        // any thread, under the lock that each queued change holds.
+        lock (_loggerLock)
         {
-            foreach (var log in Logs.Take(RemoveLogsCount))
+            if (Logs.Count + 1 >= MaxLogs)
             {
-                // Each removal is queued separately and runs on the UI thread in queue order,
-                // before the add queued below.
-                System.Windows.Application.Current.Dispatcher.BeginInvoke(() => Logs.Remove(log));
+                foreach (var log in Logs.Take(RemoveLogsCount))
+                {
+                    // Each removal is queued separately and runs on the UI thread in queue order,
+                    // before the add queued below.
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(() => { lock (_loggerLock) { Logs.Remove(log); } });
+                }
             }
         }
-        System.Windows.Application.Current.Dispatcher.BeginInvoke(() => Logs.Add(new LogItem(type, message)));
+        System.Windows.Application.Current.Dispatcher.BeginInvoke(() => { lock (_loggerLock) { Logs.Add(new LogItem(type, message)); } });
         // The view reads this flag to decide whether to scroll to the newest entry.
         ShouldAutoScroll = true;
     }
@@ -802,7 +832,10 @@ public sealed partial class MainViewModel : ObservableRecipient
             .WithBaseAddress(settings.StrategyCenterUrl)
             .WithBearerToken(_currentUser.Current?.AccessToken);
         
-        Logs.Clear();
+        lock (_loggerLock)
+        {
+            Logs.Clear();
+        }
         LogDebug($"登入成功. 帳號: {domainEvent.Value.Account}");
         
         // A failed connection is reported but does not stop the strategy reload that follows.

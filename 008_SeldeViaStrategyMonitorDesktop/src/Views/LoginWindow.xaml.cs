@@ -17,6 +17,8 @@ public partial class LoginWindow : Window
 
     protected override void OnClosed(EventArgs e)
     {
+        base.OnClosed(e);
+
         // Closing the login window while it is the last open window ends the app; otherwise the
         // process would keep running.
         if (Application.Current.Windows.Count == 1)

@@ -72,12 +72,12 @@ public sealed partial class SettingsViewModel : ObservableRecipient
     private void Save()
     {
         // Username and StrategyCenterUrl are not edited here and are carried over from what is
-        // already stored.
+        // already stored, or stay empty on a first run with nothing stored.
         var getSettingsResult = _userSettingsStorage.Read();
         var settings = new UserSettings
         {
-            Username = getSettingsResult.Value.Username,
-            StrategyCenterUrl = getSettingsResult.Value.StrategyCenterUrl,
+            Username = getSettingsResult.ValueOrDefault?.Username ?? string.Empty,
+            StrategyCenterUrl = getSettingsResult.ValueOrDefault?.StrategyCenterUrl ?? string.Empty,
             LineNotifyToken = LineNotifyToken,
             EnableLineNotify = EnableNotification,
             EnableMultiCharts = EnableMultiChartsMonitor,

@@ -38,9 +38,8 @@ public sealed partial class StrategyTransactionsViewModel : ObservableRecipient
             .WithBaseAddress(userSettings.Value.StrategyCenterUrl)
             .WithBearerToken(currentUser.Current?.AccessToken);
 
-        // ReloadTransactionsAsync runs on a thread-pool thread through Task.Run, so the collection
-        // is changed off the UI thread; this lock lets WPF bindings read it safely while it
-        // changes.
+        // Reloads start on the UI thread and come back to it after the request, so the collection
+        // changes there; this lock lets WPF bindings read it safely should it change elsewhere.
         BindingOperations.EnableCollectionSynchronization(Transactions, new object());
     }
 
@@ -73,13 +72,13 @@ public sealed partial class StrategyTransactionsViewModel : ObservableRecipient
 
     partial void OnStartDateChanged(DateTime value)
     {
-        // The reload runs off the UI thread and Wait blocks until it finishes, so the list matches
-        // the new dates before the setter returns.
-        Task.Run(ReloadTransactionsAsync).Wait();
+        // The reload runs as the command, so the setter returns at once and the window stays
+        // responsive; the list follows the new dates when the request completes.
+        ReloadTransactionsCommand.Execute(null);
     }
 
     partial void OnEndDateChanged(DateTime value)
     {
-        Task.Run(ReloadTransactionsAsync).Wait();
+        ReloadTransactionsCommand.Execute(null);
     }
 }

@@ -130,13 +130,14 @@ public sealed partial class SystemSettingsViewModel : ViewModel
     private void Save()
     {
         // The stored settings are read again to carry over Username and StrategyCenterUrl, which
-        // this dialog does not edit. TopMost is not part of the saved settings.
+        // this dialog does not edit; with nothing stored yet they stay empty. TopMost is not part
+        // of the saved settings.
         var current = _settings.Read();
 
         var settings = new UserSettings
         {
-            Username = current.Value.Username,
-            StrategyCenterUrl = current.Value.StrategyCenterUrl,
+            Username = current.ValueOrDefault?.Username ?? string.Empty,
+            StrategyCenterUrl = current.ValueOrDefault?.StrategyCenterUrl ?? string.Empty,
             EnableMultiCharts = EnableMultiCharts,
             MultiChartsPath = MultiChartsPath,
             EnableXQ = EnableXQ,
