@@ -11,13 +11,13 @@ internal sealed class SignInManager : ISignInManager
     private readonly ICurrentUser _currentUser;
 
     public SignInManager(
-        IUserSettingsStorageManager _userSettingsStorage,
-        IResourceService _resourceService,
-        ICurrentUser _currentUser)
+        IUserSettingsStorageManager userSettingsStorage,
+        IResourceService resourceService,
+        ICurrentUser currentUser)
     {
-        this._userSettingsStorage = _userSettingsStorage;
-        this._resourceService = _resourceService;
-        this._currentUser = _currentUser;
+        _userSettingsStorage = userSettingsStorage;
+        _resourceService = resourceService;
+        _currentUser = currentUser;
     }
 
     public async Task<Result> SignInAsync(
