@@ -61,7 +61,7 @@ public sealed class TradingViewHistoryTrade
             return Result<TradingViewHistoryTrade>.Failure(tradeIdResult.Error);
         }
 
-        var timeResult = ParseDateTimeOffset(fields[3]);
+        var timeResult = ParseDateTime(fields[3]);
         if (timeResult.IsFailure)
         {
             return Result<TradingViewHistoryTrade>.Failure(timeResult.Error);
@@ -80,16 +80,16 @@ public sealed class TradingViewHistoryTrade
         }
 
         // 根據交易類型調整數量正負號
-        var adjustedQuantity = quantityResult.Value;
+        var parsedQuantity = quantityResult.Value;
         // Short entries and long exits become negative, e.g. exiting a 2-lot long yields -2;
         // unknown types keep the parsed sign.
         var quantity = fields[1] switch
         {
-            "進場做空" => -adjustedQuantity, // 做空為負
-            "出場做空" => adjustedQuantity, // 平倉為正
-            "進場做多" => adjustedQuantity, // 做多為正
-            "出場做多" => -adjustedQuantity, // 平倉為負
-            _ => adjustedQuantity
+            "進場做空" => -parsedQuantity, // 做空為負
+            "出場做空" => parsedQuantity, // 平倉為正
+            "進場做多" => parsedQuantity, // 做多為正
+            "出場做多" => -parsedQuantity, // 平倉為負
+            _ => parsedQuantity
         };
 
         return Result<TradingViewHistoryTrade>.With(
@@ -115,7 +115,7 @@ public sealed class TradingViewHistoryTrade
     /// <summary>
     /// Requires minute precision with no seconds; a null provider means current-culture parsing.
     /// </summary>
-    private static Result<DateTime> ParseDateTimeOffset(string value)
+    private static Result<DateTime> ParseDateTime(string value)
     {
         return !DateTime.TryParseExact(
             value,
