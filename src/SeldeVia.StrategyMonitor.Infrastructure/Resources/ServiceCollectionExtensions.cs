@@ -24,14 +24,14 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<ICurrentUser, CurrentUser>();
         services.AddSingleton<IAccessTokenProvider, SessionAccessTokenProvider>();
         services.AddSingleton<ICurrentServerUrl, CurrentServerUrl>();
-        services.AddTransient<AuhorizationHandler>();
+        services.AddTransient<AuthorizationHandler>();
 
         // The handler runs inside this typed client's pipeline; the 30-second timeout surfaces as
         // a TaskCanceledException that SendRequestAsync turns into a Timeout error.
         services
             .AddHttpClient<IStrategyCenterClient, StrategyCenterClient>(client =>
                 client.Timeout = TimeSpan.FromSeconds(30))
-            .AddHttpMessageHandler<AuhorizationHandler>();
+            .AddHttpMessageHandler<AuthorizationHandler>();
 
         return services;
     }

@@ -87,7 +87,7 @@ public sealed class UpdateCheckService : BackgroundService
     /// 版本以 Version 比較(忽略 -prerelease/+metadata);無法解析時,不同即視為較新。
     /// </summary>
     private static bool IsNewer(string latest, string current)
-        => Version.TryParse(latest.Split('-', '+')[0], out var l) && Version.TryParse(current.Split('-', '+')[0], out var c)
-            ? l > c
+        => Version.TryParse(latest.Split('-', '+')[0], out var latestVersion) && Version.TryParse(current.Split('-', '+')[0], out var currentVersion)
+            ? latestVersion > currentVersion
             : !string.IsNullOrWhiteSpace(latest) && !string.Equals(latest, current, StringComparison.OrdinalIgnoreCase);
 }
