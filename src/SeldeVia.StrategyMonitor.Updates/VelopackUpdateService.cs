@@ -91,7 +91,6 @@ internal sealed class VelopackUpdateService(string distributionUrl) : IUpdateSer
             }
 
             // Only reports the release; DownloadReleaseAsync and ApplyRelease download and apply it.
-            var _ = updateInfo.TargetFullRelease; // 最新版本的檔案資訊
 
             return Result<ReleaseInfo>.With(new ReleaseInfo { HasNewVersion = true, UpdateInfo = updateInfo });
         }
