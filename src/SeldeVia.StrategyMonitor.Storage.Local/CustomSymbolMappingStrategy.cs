@@ -30,11 +30,11 @@ public partial class CustomSymbolMappingStrategy : ISymbolMappingStrategy, IDisp
     { }
 
     /// <summary>
-    /// 若測試需要指定檔案路徑，可使用這個建構子。
+    /// 若測試需要指定設定檔所在的目錄，可使用這個建構子。
     /// </summary>
-    /// <param name="filePath"></param>
-    public CustomSymbolMappingStrategy(string filePath)
-        : this(new FileSystem(), filePath)
+    /// <param name="dir"></param>
+    public CustomSymbolMappingStrategy(string dir)
+        : this(new FileSystem(), dir)
     {
     }
 

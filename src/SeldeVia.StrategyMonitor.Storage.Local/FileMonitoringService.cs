@@ -26,11 +26,11 @@ internal sealed class FileMonitoringService : IFileMonitoringService
     private IUserSettingsStorageManager _userSettings;
     private IMessenger _messenger;
 
-    public FileMonitoringService(ILogger<FileMonitoringService> _logger, IUserSettingsStorageManager _userSettings, IMessenger _messenger)
+    public FileMonitoringService(ILogger<FileMonitoringService> logger, IUserSettingsStorageManager userSettings, IMessenger messenger)
     {
-        this._logger = _logger;
-        this._userSettings = _userSettings;
-        this._messenger = _messenger;
+        _logger = logger;
+        _userSettings = userSettings;
+        _messenger = messenger;
     }
 
     private ILocalFileMonitor<MultiChartsPositionRawData>? _multiChartsPositionFileMonitor;

@@ -32,7 +32,7 @@ public interface ILocalFileMonitor<TRawData> : IDisposable
     FileWatcherBehavior Behaviors { get; }
 
     /// <summary>
-    /// 文件过滤器，使用正则表达式。
+    /// 文件过滤器，使用通配符模式（如 *.pos）。
     /// </summary>
     ICollection<string> Filters { get; }
 

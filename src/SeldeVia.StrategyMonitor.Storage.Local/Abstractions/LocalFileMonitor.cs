@@ -21,7 +21,7 @@ public abstract class LocalFileMonitor<TRawData> : ILocalFileMonitor<TRawData>
     public abstract string MonitoringDirectory { get; set; }
 
     /// <summary>
-    /// 文件过滤器，使用正则表达式。
+    /// 文件过滤器，使用通配符模式（如 *.pos）。
     /// </summary>
     public abstract ICollection<string> Filters { get; }
 
@@ -143,9 +143,9 @@ public abstract class LocalFileMonitor<TRawData> : ILocalFileMonitor<TRawData>
             using var md5 = MD5.Create();
             // The hash covers the lines after header removal and reversal, joined with no
             // separator, so it changes only when that processed content changes.
-            var compute = md5.ComputeHash(Encoding.UTF8.GetBytes(string.Join("", lines)));
+            var digest = md5.ComputeHash(Encoding.UTF8.GetBytes(string.Join("", lines)));
             // Only the first 8 bytes of the MD5 digest become the cached id for the strategy.
-            var id = BitConverter.ToInt64(compute, 0);
+            var id = BitConverter.ToInt64(digest, 0);
 
             // Unchanged content for this strategy returns before parsing, so no data event is
             // raised.
@@ -163,7 +163,7 @@ public abstract class LocalFileMonitor<TRawData> : ILocalFileMonitor<TRawData>
         }
 
         var rawData = new List<TRawData>();
-        // 从上次读取的那一行（即未读完的行）skip开始，避免重复读取
+        // 从上次读取后新增的第一行开始（首次读取或文件未增长时为最后一行），避免重复读取
         foreach (var line in lines.Skip(_lastLineIndex).ToList())
         {
             try
