@@ -18,7 +18,7 @@ internal sealed class ResourceService(ILogger<ResourceService> _logger, IHttpCli
         // Send POST request to /api/strategies/{strategyId}/orders
         var response = await _httpClient.PostAsJsonAsync($"/api/strategies/{strategyId}/orders", request, cancellationToken);
 
-        // Parse and return the order ID as the response
+        // Parse and return the placed order as the response
         return await HandleResponseAsync<OrderPlacedResponse>(response, cancellationToken);
     }
 
@@ -58,8 +58,8 @@ internal sealed class ResourceService(ILogger<ResourceService> _logger, IHttpCli
 
     public async Task<Result> CreateInternalOrderHistoryAsync(int strategyId, IEnumerable<CreateInternalOrderRequest> orders, CancellationToken cancellationToken = default)
     {
-        // Wraps the orders with the strategy ID in one anonymous body, serialized as StrategyId
-        // and Orders.
+        // Wraps the orders with the strategy ID in one anonymous body, serialized as strategyId
+        // and orders.
         var response = await _httpClient.PostAsJsonAsync(
             "api/internalOrders/history",
             new { StrategyId = strategyId, Orders = orders },

@@ -19,7 +19,7 @@ internal sealed partial class SignalRService
 internal sealed class RetryPolicy : IRetryPolicy
 {
     public TimeSpan? NextRetryDelay(RetryContext retryContext)
-        => ((long)(retryContext.PreviousRetryCount / 50)) switch
+        => (retryContext.PreviousRetryCount / 50) switch
         {
             < 1 => TimeSpan.FromSeconds(5),
             < 5 => TimeSpan.FromSeconds(30),

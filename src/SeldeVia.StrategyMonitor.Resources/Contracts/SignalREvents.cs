@@ -3,22 +3,22 @@ using SeldeVia.StrategyMonitor.Domain.Events;
 namespace SeldeVia.StrategyMonitor.Resources.Contracts;
 
 /// <summary>
-/// Raised when the Signal R client has connected to the server.
+/// Raised when the SignalR client has connected to the server.
 /// </summary>
 public sealed record class SignalRConnectedNotification : DomainEvent;
 
 /// <summary>
-/// Raised when the Signal client has disconnected from the server.
+/// Raised when the SignalR client has disconnected from the server.
 /// </summary>
 public sealed record class SignalRDisconnectedNotification;
 
 /// <summary>
-/// Raised when the Signal client is reconnecting to the server.
+/// Raised when the SignalR client is reconnecting to the server.
 /// </summary>
 public sealed record class SignalReconnectingNotification;
 
 /// <summary>
-/// Raised when the Signal client has an error.
+/// Raised when the SignalR client has an error.
 /// </summary>
 public sealed record class SignalRErrorNotification
 {
@@ -34,12 +34,12 @@ public sealed record class SignalRErrorNotification
 }
 
 /// <summary>
-/// Raised when Signal R has reconnected to the server.
+/// Raised when SignalR has reconnected to the server.
 /// </summary>
 public sealed record class SignalRReconnectedNotification;
 
 /// <summary>
-/// Raised when Signal R is reconnecting.
+/// Raised when SignalR is reconnecting.
 /// </summary>
 public sealed record class SignalRReconnectingNotification;
 

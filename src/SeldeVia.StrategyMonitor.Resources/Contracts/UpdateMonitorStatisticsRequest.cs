@@ -4,7 +4,7 @@ namespace SeldeVia.StrategyMonitor.Resources.Contracts;
 /// Immutable request record; every property is required, so the object initializer must set all six
 /// values.
 /// </summary>
-public sealed record UpdateMonitorStaticsRequest
+public sealed record UpdateMonitorStatisticsRequest
 {
     /// <summary>
     /// DateTimeOffset keeps the UTC offset, so the update time stays unambiguous across time zones.
