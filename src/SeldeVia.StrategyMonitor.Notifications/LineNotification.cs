@@ -19,11 +19,11 @@ internal sealed class LineNotification : INotifications
     private readonly HttpClient _httpClient;
     private readonly IUserSettingsStorageManager _userSettings;
 
-    public LineNotification(ILogger<LineNotification> _logger, HttpClient _httpClient, IUserSettingsStorageManager _userSettings)
+    public LineNotification(ILogger<LineNotification> logger, HttpClient httpClient, IUserSettingsStorageManager userSettings)
     {
-        this._logger = _logger;
-        this._httpClient = _httpClient;
-        this._userSettings = _userSettings;
+        _logger = logger;
+        _httpClient = httpClient;
+        _userSettings = userSettings;
     }
 
     public async Task<Result> SendAsync(string message, CancellationToken cancellationToken = default)
