@@ -12,11 +12,11 @@ namespace SeldeVia.StrategyMonitor.Desktop;
 /// </summary>
 public sealed class WindowService : IWindowService
 {
-    private IServiceProvider serviceProvider;
+    private IServiceProvider _serviceProvider;
 
-    public WindowService(IServiceProvider _serviceProvider)
+    public WindowService(IServiceProvider serviceProvider)
     {
-        serviceProvider = _serviceProvider;
+        _serviceProvider = serviceProvider;
     }
 
     public void Show<TWindow>() where TWindow : Window
@@ -44,7 +44,7 @@ public sealed class WindowService : IWindowService
         // An open window is reused first, so repeated Show or Activate calls do not stack new
         // instances of a type registered as transient.
         return Application.Current.Windows.OfType<TWindow>().FirstOrDefault()
-            ?? serviceProvider.GetRequiredService<TWindow>();
+            ?? _serviceProvider.GetRequiredService<TWindow>();
     }
 
     public void Activate<TWindow>() where TWindow : Window

@@ -11,7 +11,7 @@ public sealed class UploadHistoryTests
     [Fact]
     public void Offsets_cover_every_whole_hour_from_utc_minus_12_to_plus_14_and_offer_the_plus_8_default()
     {
-        var offsets = TimezoneAdjustionItem.CreateDefault().ToList();
+        var offsets = TimezoneAdjustmentItem.CreateDefault().ToList();
 
         Assert.Equal(Enumerable.Range(-12, 27), offsets.Select(o => o.FileOffset));
         Assert.Equal(("UTC-12", "UTC+0", "UTC+14"), (offsets[0].DisplayName, offsets[12].DisplayName, offsets[^1].DisplayName));

@@ -15,15 +15,13 @@ public class LogTypeColorConverter : IValueConverter
             return Brushes.White;
         }
 
-        var brush = logType switch
+        return logType switch
         {
             LogType.Information => Brushes.LightGreen,
             LogType.Warning => Brushes.Yellow,
             LogType.Error => Brushes.LightCoral,
             _ => Brushes.White,
         };
-
-        return brush;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -9,8 +9,8 @@ public class StrategySyncStatusColorConverter : IValueConverter
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // Throws NullReferenceException on a null value. The labels must match the text written by
-        // StrategyModel.UpdateStatus exactly.
-        var brush = value.ToString() switch
+        // StrategyModel.UpdateStatus and MainViewModel exactly.
+        return value.ToString() switch
         {
             "未同步" => Brushes.WhiteSmoke,
             "不一致" => Brushes.LightCoral,
@@ -18,8 +18,6 @@ public class StrategySyncStatusColorConverter : IValueConverter
             "找不到檔案" => Brushes.Yellow,
             _ => Brushes.White,
         };
-
-        return brush;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -5,7 +5,7 @@ namespace SeldeVia.StrategyMonitor.Desktop.Models;
 /// </summary>
 /// <param name="Key">Unique identifier for the column (used as settings key).</param>
 /// <param name="Header">Display header text shown in the column header.</param>
-/// <param name="BindingPath">The WPF binding path to the StrategyItemModel property.</param>
+/// <param name="BindingPath">The WPF binding path to the StrategyRowViewModel property.</param>
 /// <param name="DefaultWidth">Default column width in pixels.</param>
 /// <param name="StringFormat">Optional string format for the binding (e.g. "{0:F2}").</param>
 /// <param name="TargetNullValue">Optional null fallback display string.</param>

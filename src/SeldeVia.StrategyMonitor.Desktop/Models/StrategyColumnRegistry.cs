@@ -13,7 +13,7 @@ public static class StrategyColumnRegistry
     /// <summary>
     /// Column order here is the default display order. Keys must stay unique, because FindByKey
     /// returns the first match and DefaultVisibleKeys keeps only one of any duplicates. Columns
-    /// that set a stringFormat, such as "N2" or "yyyy-MM-dd HH:mm:ss", need a value that format can
+    /// that set a StringFormat, such as "N2" or "yyyy-MM-dd HH:mm:ss", need a value that format can
     /// apply to.
     /// </summary>
     private static readonly IReadOnlyList<StrategyColumn> AllColumns =

@@ -13,9 +13,9 @@ internal sealed class DialogService : IDialogService
 {
     private readonly IServiceProvider _serviceProvider;
 
-    public DialogService(IServiceProvider _serviceProvider)
+    public DialogService(IServiceProvider serviceProvider)
     {
-        this._serviceProvider = _serviceProvider;
+        _serviceProvider = serviceProvider;
     }
 
     public void ShowDialog<TDialog>() where TDialog : Window

@@ -10,9 +10,9 @@ internal sealed class WindowService : IWindowService
 {
     private readonly IServiceProvider _serviceProvider;
 
-    public WindowService(IServiceProvider _serviceProvider)
+    public WindowService(IServiceProvider serviceProvider)
     {
-        this._serviceProvider = _serviceProvider;
+        _serviceProvider = serviceProvider;
     }
 
     public void HideWindow<TWindow>() where TWindow : Window

@@ -121,7 +121,7 @@ public sealed partial class MainViewModel : ObservableRecipient
             UpdateStrategyStats();
         };
 
-        _messenger.Register<UserLoggedInMessage>(this, HandleUserLoggedInDomainEventAsync);
+        _messenger.Register<UserLoggedInMessage>(this, HandleUserLoggedInAsync);
         _messenger.Register<StrategyCreatedDomainEvent>(this, async (_, e) =>
         {
             await UpdateStrategiesAsync();
@@ -767,12 +767,12 @@ public sealed partial class MainViewModel : ObservableRecipient
     private async void HandleHeartbeatAsync(object recipient, HeartbeatNotification heartbeat)
     {
         var utc = DateTimeOffset.UtcNow;
-        var timeZone = utc.ToLocalTime();
+        var localNow = utc.ToLocalTime();
         if (_connectionStartedTime is not null)
         {
             // Elapsed time is refreshed on each heartbeat only while a connection start time is
             // set. Disconnecting clears it and resets the display to zero.
-            ConnectionElapsedTime = timeZone - _connectionStartedTime.Value;    
+            ConnectionElapsedTime = localNow - _connectionStartedTime.Value;    
         }
 
         // 取得最近更新的部位檔案
@@ -817,10 +817,10 @@ public sealed partial class MainViewModel : ObservableRecipient
         logAction($"伺服器通知訊息: {message}");
     }
 
-    private async void HandleUserLoggedInDomainEventAsync(object recipient, UserLoggedInMessage domainEvent)
+    private async void HandleUserLoggedInAsync(object recipient, UserLoggedInMessage message)
     {
         var sb = new System.Text.StringBuilder()
-            .Append($"Strategy Monitor [使用者: {domainEvent.Value.Account}]\t")
+            .Append($"Strategy Monitor [使用者: {message.Value.Account}]\t")
             .Append($"版本資訊 [{_configuration["CurrentVersion"]}]");
         Title = sb.ToString();
         
@@ -836,7 +836,7 @@ public sealed partial class MainViewModel : ObservableRecipient
         {
             Logs.Clear();
         }
-        LogDebug($"登入成功. 帳號: {domainEvent.Value.Account}");
+        LogDebug($"登入成功. 帳號: {message.Value.Account}");
         
         // A failed connection is reported but does not stop the strategy reload that follows.
         var result = await _signalRService.EstablishConnectionAsync();

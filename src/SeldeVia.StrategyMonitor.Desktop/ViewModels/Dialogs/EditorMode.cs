@@ -4,7 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 namespace SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
 
 /// <summary>
-/// Tells the parameter editor whether it is creating new parameters or changing existing ones.
+/// Tells the strategy editor whether it is creating a new strategy or changing an existing one.
 /// </summary>
 public enum EditorMode
 {

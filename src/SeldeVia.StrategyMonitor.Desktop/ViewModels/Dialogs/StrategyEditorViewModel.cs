@@ -36,7 +36,7 @@ public sealed partial class StrategyEditorViewModel : ObservableRecipient
 
     public StrategyEditorViewModel(
         ILogger<StrategyEditorViewModel> logger,
-        IUserSettingsStorageManager _userSettings,
+        IUserSettingsStorageManager userSettingsStorage,
         IMessenger messenger,
         ICurrentUser currentUser,
         IResourceService resourceService,
@@ -48,7 +48,7 @@ public sealed partial class StrategyEditorViewModel : ObservableRecipient
 
         // Reading settings throws when none are stored, so the editor cannot be constructed before
         // settings exist.
-        var userSettings = _userSettings
+        var userSettings = userSettingsStorage
             .Read()
             .ThrowIfNull()
             .ValueOrDefault;

@@ -21,12 +21,12 @@ public sealed partial class UploadHistoryDialogViewModel : ObservableRecipient
     private readonly ILogger<UploadHistoryDialogViewModel> _logger;
     private readonly IResourceService                      _resourceService;
 
-    [ObservableProperty] private IEnumerable<TimezoneAdjustionItem> _offsetOptions    = TimezoneAdjustionItem.CreateDefault();
+    [ObservableProperty] private IEnumerable<TimezoneAdjustmentItem> _offsetOptions   = TimezoneAdjustmentItem.CreateDefault();
     /// <summary>
     /// Defaults to UTC+8; the First call throws if CreateDefault ever stops yielding +8.
     /// </summary>
-    [ObservableProperty] private TimezoneAdjustionItem?             _selectedOffset   = TimezoneAdjustionItem.CreateDefault().First(t => t.FileOffset == +8);
-    [ObservableProperty] private FileModel?                         _selectedFile     = null!;
+    [ObservableProperty] private TimezoneAdjustmentItem?             _selectedOffset  = TimezoneAdjustmentItem.CreateDefault().First(t => t.FileOffset == +8);
+    [ObservableProperty] private FileModel?                          _selectedFile    = null!;
 
     public ObservableCollection<FileModel> Files { get; set; } = [];
 
@@ -104,7 +104,7 @@ public sealed partial class UploadHistoryDialogViewModel : ObservableRecipient
             // extension and the strategy name.
             var strategy     = strategies.FirstOrDefault(strategy => strategy.Name == strategyName);
 
-            // The size check runs before the strategy lookup, so an oversized file reports the
+            // The size check runs before the missing-strategy check, so an oversized file reports the
             // size error even when no strategy matches. 3 MB is 3 * 1024 * 1024 = 3,145,728 bytes.
             if (new FileInfo(file.Path).Length > MaxFileSizeMb * 1024 * 1024)
             {
@@ -204,18 +204,18 @@ public sealed partial class UploadHistoryDialogViewModel : ObservableRecipient
     }
 }
 
-public sealed record TimezoneAdjustionItem
+public sealed record TimezoneAdjustmentItem
 {
     public required string DisplayName { get; init; }
     public required int    FileOffset  { get; init; }
 
-    public static IEnumerable<TimezoneAdjustionItem> CreateDefault()
+    public static IEnumerable<TimezoneAdjustmentItem> CreateDefault()
     {
         // Yields 27 whole-hour offsets, from UTC-12 to UTC+14.
         for (var offset = -12; offset <= 14; offset++)
         {
             var item = GetFormattedTimeZone(offset);
-            yield return new TimezoneAdjustionItem { DisplayName = item, FileOffset = offset };
+            yield return new TimezoneAdjustmentItem { DisplayName = item, FileOffset = offset };
         }
     }
 

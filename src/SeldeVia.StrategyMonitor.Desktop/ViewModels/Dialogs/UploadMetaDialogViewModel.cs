@@ -19,7 +19,7 @@ namespace SeldeVia.StrategyMonitor.Desktop.ViewModels.Dialogs;
 public sealed partial class UploadMetaDialogViewModel : ObservableRecipient
 {
     private readonly IResourceService _resourceService;
-    private readonly IMessenger _messagener;
+    private readonly IMessenger _messenger;
 
     [ObservableProperty]
     private FileModel? _selectedFile;
@@ -35,7 +35,7 @@ public sealed partial class UploadMetaDialogViewModel : ObservableRecipient
     /// </summary>
     public UploadMetaDialogViewModel(IMessenger messenger, IUserSettingsStorageManager userSettingsStorage, ICurrentUser currentUser, IResourceService resourceService)
     {
-        _messagener = messenger;
+        _messenger = messenger;
         Maybe<UserSettings> userSettings = userSettingsStorage.Read();
         _resourceService = resourceService
             .WithBaseAddress(userSettings.Value.StrategyCenterUrl)
@@ -103,7 +103,7 @@ public sealed partial class UploadMetaDialogViewModel : ObservableRecipient
         // Counts are taken after the loop, so they reflect this run's results.
         WindowHelper.Messages.SuccessfulOperation($"策略新增完成. 成功: {SuccessFiles.Count} 失敗: {FailedFiles.Count}");
 
-        _messagener.Send(new MetaFilesUploadedDomainEvent());
+        _messenger.Send(new MetaFilesUploadedDomainEvent());
     }
 
     private void AddFile(string path)

@@ -29,7 +29,7 @@ public sealed partial class SettingsPageViewModel : ViewModel
         return Task.CompletedTask;
     }
 
-    private void OnThemeChanged(ApplicationTheme currentApplicationTheme, global::System.Windows.Media.Color systemAccent)
+    private void OnThemeChanged(ApplicationTheme currentApplicationTheme, System.Windows.Media.Color systemAccent)
     {
         // Equal themes return early. The generated setter also ignores equal values, so Apply does
         // not re-enter through its own Changed event.
