@@ -91,7 +91,6 @@ internal sealed class VelopackUpdateService(string distributionUrl) : IUpdateSer
             }
 
             // Only reports the release; DownloadReleaseAsync and ApplyRelease download and apply it.
-
             return Result<ReleaseInfo>.With(new ReleaseInfo { HasNewVersion = true, UpdateInfo = updateInfo });
         }
         catch (Exception ex)
